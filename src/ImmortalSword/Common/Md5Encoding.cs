@@ -42,7 +42,7 @@ namespace ImmortalSword.Common
         public string EncryptBase16(string content)
         {
             var length = Encoding.UTF8.GetByteCount(content);
-            Encoding.UTF8.GetBytes(content, 0, length, _buffer, 0);
+            Encoding.UTF8.GetBytes(content, 0, content.Length, _buffer, 0);
             var hashBytes = _md5.ComputeHash(_buffer, 0, length);
 
             return ToBase16(hashBytes);

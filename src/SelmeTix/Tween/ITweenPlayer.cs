@@ -1,0 +1,26 @@
+using System;
+
+namespace SelmeTix.Tween
+{
+    public interface ITweenPlayer
+    {
+        bool IsPlaying { get; }
+
+        ITweenPlayer Then(ITweenPlayer next);
+        ITweenPlayer Then(Action done);
+
+        ITweenPlayer Play(float fps, bool loop, bool inverse, float duration);
+        ITweenPlayer Play(float fps, bool loop, float duration);
+        ITweenPlayer Play(bool loop, bool inverse, float duration);
+        ITweenPlayer Play(bool loop, bool inverse);
+        ITweenPlayer Play(bool loop, float duration);
+        ITweenPlayer Play(float fps, bool loop);
+        ITweenPlayer Play(float fps);
+        ITweenPlayer Play(bool loop);
+        ITweenPlayer Play();
+
+        void Complete();
+
+        void Interrupt(bool revert = false);
+    }
+}

@@ -1,0 +1,319 @@
+// Stands in for xLua's ObjectTranslator: the conversions between C# and Lua values of one LuaEnv.
+// Numbers, strings, bools, byte[] (as a Lua string) and LuaBase references are plain Lua values;
+// other objects, enums and types are NLua's userdata. Lua to C#: numbers, strings, bools, enums,
+// arrays, classes/structs filled field by field, interfaces through their generated bridge,
+// delegates (results map to the return value, then to out/ref parameters), LuaTable, object.
+// Leaves out xLua's generated pushers other than PushUnityEngineVector3, List/Dictionary targets,
+// callable tables as delegates and LuaFunction (a function read as object is a
+// Func<object[], object[]>).
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Reflection;
+using KeraLua;
+using UnityEngine;
+
+namespace XLua
+{
+    public class ObjectTranslator
+    {
+        private static readonly Dictionary<Type, MethodInfo> _bridgeCreators = new Dictionary<Type, MethodInfo>();
+        private readonly LuaEnv _env;
+        private readonly NLua.Lua _lua;
+
+        internal ObjectTranslator(LuaEnv env, NLua.Lua lua)
+        {
+            _env = env;
+            _lua = lua;
+        }
+
+        public void PushUnityEngineVector3(IntPtr L, Vector3 v)
+        {
+            PushObject(KeraLua.Lua.FromIntPtr(L), v);
+        }
+
+        // Pushes onto the env's main state.
+        internal void Push(object o)
+        {
+            KeraLua.Lua s = _lua.State;
+            switch (o)
+            {
+                case null:
+                    s.PushNil();
+                    break;
+                case bool b:
+                    s.PushBoolean(b);
+                    break;
+                case string str:
+                    s.PushString(str);
+                    break;
+                case byte[] bytes:
+                    s.PushBuffer(bytes);
+                    break;
+                case LuaBase luaBase:
+                    luaBase.Push(s);
+                    break;
+                case float _:
+                case double _:
+                case decimal _:
+                    s.PushNumber(Convert.ToDouble(o));
+                    break;
+                case ulong u:
+                    s.PushInteger(unchecked((long)u));
+                    break;
+                case IConvertible _ when o.GetType().IsPrimitive:
+                    s.PushInteger(Convert.ToInt64(o));
+                    break;
+                default:
+                    _lua.Push(o);
+                    break;
+            }
+        }
+
+        internal object ToObject(int index, Type type)
+        {
+            KeraLua.Lua s = _lua.State;
+            index = s.AbsIndex(index);
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            bool any = target == typeof(object);
+            switch (s.Type(index))
+            {
+                case LuaType.Nil:
+                case LuaType.None:
+                    return Default(type);
+                case LuaType.Boolean:
+                    return any || target == typeof(bool) ? s.ToBoolean(index) : Default(type);
+                case LuaType.Number:
+                    if (any)
+                    {
+                        return s.IsInteger(index) ? (object)s.ToInteger(index) : s.ToNumber(index);
+                    }
+                    return target == typeof(string) ? s.ToString(index, false) : ToNumber(s, index, target) ?? Default(type);
+                case LuaType.String:
+                    if (any || target == typeof(string))
+                    {
+                        return s.ToString(index, false);
+                    }
+                    if (target == typeof(byte[]))
+                    {
+                        return s.ToBuffer(index, false);
+                    }
+                    if (target.IsEnum)
+                    {
+                        return Enum.Parse(target, s.ToString(index, false));
+                    }
+                    return (s.IsNumber(index) ? ToNumber(s, index, target) : null) ?? Default(type);
+                case LuaType.Table:
+                    return FromTable(s, index, target) ?? Default(type);
+                case LuaType.Function:
+                    if (any)
+                    {
+                        return (Func<object[], object[]>)new LuaCall(_env, Ref(s, index), null).Invoke;
+                    }
+                    return typeof(Delegate).IsAssignableFrom(target) ? CreateDelegate(s, index, target) : Default(type);
+                default:
+                    // Userdata: NLua's C# object.
+                    s.PushCopy(index);
+                    object o = _lua.Pop();
+                    if (o == null || target.IsInstanceOfType(o))
+                    {
+                        return o ?? Default(type);
+                    }
+                    return o is IConvertible && target.IsPrimitive ? Convert.ChangeType(o, target) : Default(type);
+            }
+        }
+
+        private static object Default(Type type)
+        {
+            return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+        }
+
+        // C# casts: a float is truncated for integral targets, out-of-range integers wrap.
+        private static object ToNumber(KeraLua.Lua s, int index, Type target)
+        {
+            double d = s.ToNumber(index);
+            long l = s.IsInteger(index) ? s.ToInteger(index) : (long)d;
+            if (target.IsEnum)
+            {
+                return Enum.ToObject(target, l);
+            }
+            switch (Type.GetTypeCode(target))
+            {
+                case TypeCode.SByte: return (sbyte)l;
+                case TypeCode.Byte: return (byte)l;
+                case TypeCode.Int16: return (short)l;
+                case TypeCode.UInt16: return (ushort)l;
+                case TypeCode.Char: return (char)l;
+                case TypeCode.Int32: return (int)l;
+                case TypeCode.UInt32: return (uint)l;
+                case TypeCode.Int64: return l;
+                case TypeCode.UInt64: return (ulong)l;
+                case TypeCode.Single: return (float)d;
+                case TypeCode.Double: return d;
+                case TypeCode.Decimal: return (decimal)d;
+                default: return null;
+            }
+        }
+
+        private object FromTable(KeraLua.Lua s, int index, Type target)
+        {
+            if (target == typeof(object) || target == typeof(LuaTable) || target == typeof(LuaBase))
+            {
+                return new LuaTable(Ref(s, index), _env);
+            }
+            if (target.IsArray)
+            {
+                Type element = target.GetElementType();
+                Array array = Array.CreateInstance(element, s.RawLen(index));
+                for (int i = 0; i < array.Length; i++)
+                {
+                    s.RawGetInteger(index, i + 1);
+                    array.SetValue(ToObject(-1, element), i);
+                    s.Pop(1);
+                }
+                return array;
+            }
+            if (target.IsInterface)
+            {
+                MethodInfo create = BridgeCreator(target);
+                return create.Invoke(null, new object[] { Ref(s, index), _env });
+            }
+            if (target.IsAbstract || target == typeof(string) || typeof(Delegate).IsAssignableFrom(target)
+                || (!target.IsValueType && target.GetConstructor(Type.EmptyTypes) == null))
+            {
+                return null;
+            }
+            // A class or struct: each public field from the key of the same name; missing keys
+            // keep the field's default.
+            object o = Activator.CreateInstance(target);
+            foreach (FieldInfo field in target.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                int top = s.GetTop();
+                s.PushString(field.Name);
+                if (LuaDLL.Lua.xlua_pgettable(s.Handle, index) != 0)
+                {
+                    _env.ThrowExceptionFromError(top);
+                }
+                if (!s.IsNil(-1))
+                {
+                    field.SetValue(o, ToObject(-1, field.FieldType));
+                }
+                s.SetTop(top);
+            }
+            return o;
+        }
+
+        // The generated bridge XLua.CSObjectWrap.<full name without dots>Bridge, its __Create.
+        private static MethodInfo BridgeCreator(Type type)
+        {
+            lock (_bridgeCreators)
+            {
+                if (!_bridgeCreators.TryGetValue(type, out MethodInfo create))
+                {
+                    string name = "XLua.CSObjectWrap." + type.FullName.Replace(".", "").Replace("+", "") + "Bridge";
+                    create = LuaEnv.ResolveType(name)?.GetMethod("__Create", BindingFlags.Public | BindingFlags.Static);
+                    if (create == null)
+                    {
+                        throw new LuaException("no bridge " + name + " for interface " + type.FullName);
+                    }
+                    _bridgeCreators[type] = create;
+                }
+                return create;
+            }
+        }
+
+        // A delegate calling the Lua function: its args go to Lua (out parameters are not sent);
+        // the Lua results fill the return value first, then the out/ref parameters in order.
+        private Delegate CreateDelegate(KeraLua.Lua s, int index, Type type)
+        {
+            MethodInfo invoke = type.GetMethod("Invoke");
+            bool returns = invoke.ReturnType != typeof(void);
+            List<Type> results = new List<Type>();
+            if (returns)
+            {
+                results.Add(invoke.ReturnType);
+            }
+            List<ParameterExpression> parameters = new List<ParameterExpression>();
+            List<ParameterExpression> outs = new List<ParameterExpression>();
+            List<Expression> args = new List<Expression>();
+            foreach (ParameterInfo info in invoke.GetParameters())
+            {
+                ParameterExpression p = Expression.Parameter(info.ParameterType, info.Name);
+                parameters.Add(p);
+                if (!info.IsOut)
+                {
+                    args.Add(Expression.Convert(p, typeof(object)));
+                }
+                if (p.IsByRef && !info.IsIn)
+                {
+                    outs.Add(p);
+                    results.Add(p.Type);
+                }
+            }
+            LuaCall call = new LuaCall(_env, Ref(s, index), results.ToArray());
+            ParameterExpression values = Expression.Variable(typeof(object[]), "values");
+            List<Expression> body = new List<Expression>
+            {
+                Expression.Assign(values, Expression.Call(Expression.Constant(call), typeof(LuaCall).GetMethod("Invoke"),
+                    Expression.NewArrayInit(typeof(object), args)))
+            };
+            int next = returns ? 1 : 0;
+            foreach (ParameterExpression p in outs)
+            {
+                body.Add(Expression.Assign(p, Expression.Convert(Expression.ArrayIndex(values, Expression.Constant(next++)), p.Type)));
+            }
+            if (returns)
+            {
+                body.Add(Expression.Convert(Expression.ArrayIndex(values, Expression.Constant(0)), invoke.ReturnType));
+            }
+            return Expression.Lambda(type, Expression.Block(invoke.ReturnType, new[] { values }, body), parameters).Compile();
+        }
+
+        private static int Ref(KeraLua.Lua s, int index)
+        {
+            s.PushCopy(index);
+            return s.Ref(LuaRegistry.Index);
+        }
+
+        // NLua pushes onto its main state; a value meant for a coroutine is moved across.
+        private void PushObject(KeraLua.Lua s, object o)
+        {
+            _lua.Push(o);
+            if (s.Handle != _lua.State.Handle)
+            {
+                _lua.State.XMove(s, 1);
+            }
+        }
+    }
+
+    // A Lua function held by a registry reference, called from C# with the results as types.
+    internal sealed class LuaCall
+    {
+        private readonly LuaEnv _env;
+        private readonly int _reference;
+        private readonly Type[] _results;
+
+        public LuaCall(LuaEnv env, int reference, Type[] results)
+        {
+            _env = env;
+            _reference = reference;
+            _results = results;
+        }
+
+        ~LuaCall()
+        {
+            _env.ReleaseLater(_reference);
+        }
+
+        public object[] Invoke(object[] args)
+        {
+            int errFunc = _env.BeginCall();
+            _env.State.RawGetInteger(LuaRegistry.Index, _reference);
+            foreach (object arg in args)
+            {
+                _env.translator.Push(arg);
+            }
+            return _env.Call(errFunc, args.Length, _results);
+        }
+    }
+}
