@@ -2,7 +2,8 @@
 // given to Host.Reset (persistent/ and data/, both created); the app is a player build (not the editor) of version
 // 1.0.0; the screen is 720x1280 portrait. PlayerPrefs are written through to PlayerPrefs.json in the run folder on
 // every change, so a later Host.Reset on the same folder (a second launch) sees them.
-// Leaves out Application.platform, streamingAssetsPath, temporaryCachePath, Quit, runInBackground, systemLanguage,
+// streamingAssetsPath is the StreamingAssets folder beside the program (the build copies the game's shipped files
+// there). Leaves out Application.platform, temporaryCachePath, Quit, runInBackground, systemLanguage,
 // events, Screen resolution/orientation/dpi and PlayerPrefs.DeleteAll.
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +25,8 @@ namespace UnityEngine
         public static string persistentDataPath { get; private set; }
 
         public static string dataPath { get; private set; }
+
+        public static string streamingAssetsPath => Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
 
         public static string version => "1.0.0";
 

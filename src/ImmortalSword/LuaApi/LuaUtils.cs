@@ -9,7 +9,7 @@ using XLua;
 using ZXing;
 using ZXing.QrCode;
 
-using ImmortalSword.Native;
+using Native;
 using ImmortalSword.Common;
 using TweenTime = SelmeTix.Time;
 
@@ -103,7 +103,7 @@ namespace ImmortalSword.LuaApi
         public static void SendLaunchEvent(int eventId)
         {
             var content = string.Format("?param={{\"MsgID\":11,\"UserID\":0,\"TokenID\":0,\"EventID\":{0}}}", eventId);
-            C_UnityWebRequest.Instance.Get(LuaMacro.ServerUrl + content);
+            C_UnityWebRequest.Instance.Get(LuaMacro.ServerUrl + content, null);
         }
 
         public static bool VerifyIdentifyNumber(string number)

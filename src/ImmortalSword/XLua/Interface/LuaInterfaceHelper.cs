@@ -1,5 +1,3 @@
-using ImmortalSword.Battle.Interface;
-using ImmortalSword.Battle.View.MonoBehaviour.StateComponent;
 
 namespace ImmortalSword.XLua.Interface
 {

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+namespace AssetBundles
+{
+    /// <summary>
+    /// Waits while its bundle loads; disposing it lets the manager unload a bundle that is not
+    /// resident.
+    /// </summary>
+    public class BaseAssetBundleAsyncLoader : CustomYieldInstruction
+    {
+        private readonly AssetBundleManager _manager;
+        private readonly string _bundleName;
+        private AssetBundleCreateRequest _request;
+
+        public AssetBundle assetBundle { get; private set; }
+
+        internal BaseAssetBundleAsyncLoader(AssetBundleManager manager, string bundleName, AssetBundle bundle)
+        {
+            _manager = manager;
+            _bundleName = bundleName;
+            assetBundle = bundle;
+        }
+
+        internal BaseAssetBundleAsyncLoader(AssetBundleManager manager, string bundleName, AssetBundleCreateRequest request)
+        {
+            _manager = manager;
+            _bundleName = bundleName;
+            _request = request;
+        }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (_request == null)
+                {
+                    return false;
+                }
+                if (!_request.isDone)
+                {
+                    return true;
+                }
+
+                assetBundle = _request.assetBundle;
+                _request = null;
+                _manager.OnLoaded(_bundleName, assetBundle);
+                return false;
+            }
+        }
+
+        public void Dispose()
+        {
+            _manager.OnLoaderDisposed(_bundleName);
+        }
+    }
+}

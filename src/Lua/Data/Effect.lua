@@ -1,0 +1,4 @@
+-- Effect ids -> effect prefab paths.
+return {
+    [1303] = 'Effect/hit',
+}

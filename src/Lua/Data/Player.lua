@@ -1,0 +1,15 @@
+-- The player's battle data: stage, hero model and swords.
+return {
+    stage = 1,
+    heroModel = 'Hero01',
+    swordDamage = 10,
+    realmDamage = 5,
+    unlockSwords = 3,
+    swordSkill = 0,
+    swordSkillIndex = 1,
+    swords = {
+        { id = 1, path = 'Sword01', damage = 10 },
+        { id = 2, path = 'Sword01', damage = 12 },
+        { id = 3, path = 'Sword02', damage = 15 },
+    },
+}

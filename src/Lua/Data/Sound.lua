@@ -1,0 +1,25 @@
+-- Sound ids -> audio asset paths.
+return {
+    -- AudioUtils' fixed sounds.
+    [60] = 'Sound/victory',
+    [61] = 'Sound/defeat',
+    [62] = 'Sound/sword_hit',
+    [63] = 'Sound/sword_defense_hit',
+    [64] = 'Sound/sword_weakness_hit',
+    [65] = 'Sound/death',
+    [66] = 'Sound/devour',
+    [67] = 'Sound/lightning_hit',
+    [68] = 'Sound/fire_trigger',
+    [69] = 'Sound/tornado_trigger',
+    [70] = 'Sound/recycle_sword',
+    [71] = 'Sound/recycle_swords',
+    [72] = 'Sound/sword_emit',
+    [73] = 'Sound/mirror_hit',
+    [74] = 'Sound/chain_hit',
+    [75] = 'Sound/fatal_hit',
+    [76] = 'Sound/frozen',
+    [79] = 'Sound/fast_move',
+    [80] = 'Sound/recovery',
+    [81] = 'Sound/advance',
+    [100002] = 'Music/battle',
+}

@@ -1,0 +1,4 @@
+-- Client-side switches of the Lua layer.
+return {
+    Debug = true,
+}
