@@ -1,5 +1,4 @@
 using System;
-using ImmortalSword.Battle.BattleSystem;
 using ImmortalSword.Battle.Enemy;
 using ImmortalSword.Battle.Player;
 using ImmortalSword.Media;
@@ -107,7 +106,7 @@ namespace ImmortalSword.Battle
             
             // 命中要害播放的剑鸣音效与普通音效不同
             AudioUtils.PlaySwordWeaknessHit();
-            DamageFactory.Display(Damage.NumberType.Hurt, damage, unit.Position);
+            BattleSystem.DamageFactory.Display(Damage.NumberType.Hurt, damage, unit.Position);
         }
         
         private void ApplyHitDamage(Sword sword, Unit unit, int damage)
@@ -132,7 +131,7 @@ namespace ImmortalSword.Battle
                 return;
             }
             // Reported for every landed hit, blocked ones included; only a None result skips it.
-            BattleSystem.BattleSystem.OnHitUnit(unit.Type);
+            BattleSystem.OnHitUnit(unit.Type);
             
             if (result == HitResult.Normal)
             {
@@ -187,7 +186,7 @@ namespace ImmortalSword.Battle
                 EffectUtils.PlayHitDead(monster.Position);
                 AudioUtils.PlayDeath();
                 
-                BattleSystem.BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, true);
+                BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, true);
                 
                 _monsterKill++;
                 // The kill counter is not reset when the game is released, so the count runs on
@@ -225,7 +224,7 @@ namespace ImmortalSword.Battle
 
             if (!monster.Alive)
             {
-                BattleSystem.BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, true);
+                BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, true);
             }
             return true;
         }
@@ -233,7 +232,7 @@ namespace ImmortalSword.Battle
         private static void NormalHurt(Unit monster, int damage)
         {
             monster.OnHurt(damage);
-            DamageFactory.Display(Damage.NumberType.Hurt, damage, monster.Position);
+            BattleSystem.DamageFactory.Display(Damage.NumberType.Hurt, damage, monster.Position);
         }
 
         private void BlockHurt(Unit monster, int damage)
@@ -249,13 +248,13 @@ namespace ImmortalSword.Battle
             // The monster is reduced to exactly zero hp, and its death is reported with false
             // rather than the true used for hits.
             monster.AddHp(-monster.Hp, true);
-            BattleSystem.BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, false);
+            BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, false);
         }
 
         public void Cure(MonsterUnit monster, int recover)
         {
             monster.AddHp(recover, false);
-            DamageFactory.Display(Damage.NumberType.Treat, recover, monster.Position);
+            BattleSystem.DamageFactory.Display(Damage.NumberType.Treat, recover, monster.Position);
         }
     }
 }

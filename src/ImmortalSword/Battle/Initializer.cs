@@ -37,7 +37,7 @@ namespace ImmortalSword.Battle
             // Reactivated only after the loaded prefab exists, and BattleSystem.Initial runs last
             // so it can see both.
             gameObject.SetActive(true);
-            BattleSystem.BattleSystem.Initial();
+            BattleSystem.Initial();
         }
     }
 }

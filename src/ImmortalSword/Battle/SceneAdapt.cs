@@ -25,7 +25,7 @@ namespace ImmortalSword.Battle
         /// </summary>
         private void Adapt()
         {
-            Vector2 scene = BattleSystem.BattleSystem.Args.scene.Size;
+            Vector2 scene = BattleSystem.Args.scene.Size;
             Transform tf = transform;
             Vector3 left = new Vector3(-scene.x * 0.5f, -scene.y * 0.5f, tf.position.z);
             Vector3 dest = new Vector3(left.x + scene.x * anchor.x + offset.x, left.y + scene.y * anchor.y + offset.y, left.z);

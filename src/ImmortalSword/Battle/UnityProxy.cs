@@ -16,7 +16,7 @@ namespace ImmortalSword.Battle
         /// </summary>
         public void OnBattleReady()
         {
-            BattleSystem.BattleSystem.MonsterRoundStart();
+            BattleSystem.MonsterRoundStart();
         }
     }
 }

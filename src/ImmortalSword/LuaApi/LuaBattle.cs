@@ -3,7 +3,6 @@ using ImmortalSword.Battle;
 using ImmortalSword.Battle.Enemy;
 using ImmortalSword.Battle.Player;
 using ImmortalSword.Media;
-using ImmortalSword.UI;
 using UnityEngine;
 using XLua;
 

@@ -9,7 +9,7 @@ namespace ImmortalSword.LuaApi
     [LuaCallCSharp(GenFlag.No)]
     public class UITweenEffect : TweenEffect
     {
-        public UITweenEffect(int curve) : base(null, null)
+        public UITweenEffect(int curve) : base(null, null, false)
         {
             SetParent(UIEffectLayer.Transform);
             SetCurve((TweenCurve)curve);

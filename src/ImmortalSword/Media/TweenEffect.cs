@@ -81,11 +81,11 @@ namespace ImmortalSword.Media
                 _isLocal = local;
                 if (local)
                 {
-                    _player = SimpleTween.OneDimension(UpdateLocalPosition, curve);
+                    _player = SimpleTween.OneDimension(UpdateLocalPosition, curve, 0);
                 }
                 else
                 {
-                    _player = SimpleTween.OneDimension(UpdatePosition, curve);
+                    _player = SimpleTween.OneDimension(UpdatePosition, curve, 0);
                 }
                 // Completion is chained after the position tween so recycling happens only once
                 // the flight has reached t = 1.

@@ -28,7 +28,7 @@ namespace ImmortalSword.Battle.Buff
         {
             if (target is MonsterUnit monster)
             {
-                monster.SetBorderType(monster.IsBoss ? BorderType.ShieldBoss : BorderType.Normal);
+                monster.SetBorderType(monster.IsBoss ? BorderType.BossShield : BorderType.Normal);
             }
 
             if (_effect > 0)

@@ -469,10 +469,10 @@ namespace ImmortalSword.Battle.Enemy
 
         public void GetFeatureMonsters(ICollection<MonsterUnit> results)
         {
-            if (_boss != null && _boss.FeatureType != MonsterFeature.None) results.Add(_boss);
+            if (_boss != null && _boss.FeatureType != Feature.FeatureType.None) results.Add(_boss);
             foreach (var unit in _board.AllUnits())
             {
-                if (unit is MonsterUnit m && m.Alive && m.FeatureType != MonsterFeature.None) results.Add(m);
+                if (unit is MonsterUnit m && m.Alive && m.FeatureType != Feature.FeatureType.None) results.Add(m);
             }
         }
 

@@ -165,7 +165,7 @@ namespace ImmortalSword.Battle.Enemy
 
         private void CreateBorder(int size)
         {
-            _border = randomShape ? Factory.RandomCreateBorder(Trans) : Factory.CreateBorder(specifyShape, Trans);
+            _border = randomShape ? Factory.RandomCreateBorder(Trans) : Factory.CreateBorder(specifyShape, Trans, false);
             _border.ViewNode.SetParent(borderNode, _border.LocalRotation);
             _border.SetColliderEnable(true);
             _border.SetSize(size);

@@ -137,7 +137,7 @@ namespace ImmortalSword.Battle.Player
 
             _swordList = new List<Sword>();
             _copyList = new List<Sword>();
-            _buffs = new BuffList();
+            _buffs = new BuffList(null);
 
             _getHeroModel = LuaHelper.GetInPath<Func<string>>("CSharpProxy.DataProxy.GetHeroModel");
             _onSwordRecycleComplete = OnSwordRecycleComplete;

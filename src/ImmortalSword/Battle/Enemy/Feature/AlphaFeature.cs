@@ -1,5 +1,4 @@
 using UnityEngine;
-using SelmeTix.Extension;
 using ImmortalSword.Media;
 using ImmortalSword.Battle.Buff;
 

@@ -8,7 +8,7 @@ namespace ImmortalSword.Battle.Enemy.Feature
     {
       var monsterId = (uint)Data.value_1;
       // When the monster is dying, it is replaced in place by the monster whose id is value_1.
-      BattleSystem.MonsterLegion.ReplaceUnit(MonsterUnit, monsterId);
+      BattleSystem.MonsterLegion.ReplaceUnit(MonsterUnit, monsterId, MonsterUnit.MaxHp);
     }
   }
 }

@@ -28,7 +28,7 @@ namespace ImmortalSword.Battle.Enemy.Feature
       foreach (var unit in units)
       {
         // Only plain monster units are devoured, which skips other unit types.
-        if (unit is not MonsterUnit monster || unit.Type != MapUnitType.Monster)
+        if (unit is not MonsterUnit monster || unit.Type != UnitType.Normal)
         {
           continue;
         }

@@ -1,6 +1,5 @@
 using ImmortalSword.Battle.Player;
 using ImmortalSword.Battle.Buff;
-using ImmortalSword.Battle.UI;
 using ImmortalSword.Media;
 using ImmortalSword.XLua.Data;
 using SelmeTix.Time;

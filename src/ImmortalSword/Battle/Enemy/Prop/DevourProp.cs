@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ImmortalSword.Battle.Player;
 using ImmortalSword.Media;
-using Spine.Unity;
 using SelmeTix.Time;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ImmortalSword.Battle.UI;
 using ImmortalSword.Media;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using ImmortalSword.Battle.Buff;
 using ImmortalSword.Battle.Player;
-using ImmortalSword.Battle.UI;
 using ImmortalSword.XLua.Data;
 using SelmeTix.Time;
 using UnityEngine;

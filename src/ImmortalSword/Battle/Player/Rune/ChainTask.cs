@@ -16,7 +16,7 @@ namespace ImmortalSword.Battle.Player.Rune
         {
             Vector3 pos = sword.Position;
             Legion.GetCell(pos, out int row, out int col);
-            UnitBoard.FilledSlotList cells = Legion.FilledNeighborCells(row, col);
+            UnitBoard.FilledSlotList cells = Legion.FilledNeighborCells(row, col, 1);
             int count = cells.Count;
             if (count == 0)
             {
@@ -34,7 +34,7 @@ namespace ImmortalSword.Battle.Player.Rune
                 }
                 if (FightingRule.HurtMonster(target, damage))
                 {
-                    Vector2 target_pos = Legion.CellPosition(cell.y, cell.x);
+                    Vector2 target_pos = Legion.CellPosition(cell.y, cell.x, 1);
                     EffectUtils.PlayChainHit(pos, target_pos);
                     AudioUtils.PlayChainHit();
                     return;

@@ -15,7 +15,7 @@ namespace ImmortalSword.Battle.Player.Rune
         protected override void OnAchieveCombo(Sword sword, MonsterUnit monster)
         {
             Legion.GetCell(sword.Position, out int row, out int col);
-            foreach (MonsterUnit unit in Legion.NeighborMonsters(row, col))
+            foreach (MonsterUnit unit in Legion.NeighborMonsters(row, col, 1))
             {
                 if (unit != monster)
                 {

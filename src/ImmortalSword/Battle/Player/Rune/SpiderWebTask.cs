@@ -47,7 +47,7 @@ namespace ImmortalSword.Battle.Player.Rune
         {
             Legion.GetCell(sword.Position, out var ln, out var col);
             
-            var pos = Legion.CellLocalPosition(ln, col);
+            var pos = Legion.CellLocalPosition(ln, col, 1);
             // Row-major cell key: with 6 columns, line 2 column 3 gives 15.
             var id = ln * _maxColumn + col;
             

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The event bus between Lua and C#: C# listens by event name, Lua broadcasts through CS.
+/// </summary>
+public static class XLuaMessenger
+{
+    private static readonly Dictionary<string, Delegate> _listeners = new Dictionary<string, Delegate>();
+
+    public static void AddListener(string eventName, Delegate handler)
+    {
+        _listeners.TryGetValue(eventName, out var current);
+        _listeners[eventName] = Delegate.Combine(current, handler);
+    }
+
+    public static void RemoveListener(string eventName, Delegate handler)
+    {
+        if (_listeners.TryGetValue(eventName, out var current))
+        {
+            _listeners[eventName] = Delegate.Remove(current, handler);
+        }
+    }
+
+    public static void Broadcast(string eventName, params object[] args)
+    {
+        if (_listeners.TryGetValue(eventName, out var handlers) && handlers != null)
+        {
+            handlers.DynamicInvoke(args);
+        }
+    }
+}

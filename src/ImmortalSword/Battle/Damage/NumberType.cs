@@ -1,0 +1,8 @@
+namespace ImmortalSword.Battle.Damage
+{
+    public enum NumberType
+    {
+        Hurt,
+        Treat,
+    }
+}

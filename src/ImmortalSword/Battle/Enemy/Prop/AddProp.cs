@@ -1,0 +1,16 @@
+using ImmortalSword.Battle.Player;
+
+namespace ImmortalSword.Battle.Enemy.Prop
+{
+    /// <summary>
+    /// Registered for the Add prop sort; its effect is not written yet.
+    /// </summary>
+    public class AddProp : BasicProp
+    {
+        protected override bool DelayRemove => false;
+
+        protected override void OnTrigger(Sword sword)
+        {
+        }
+    }
+}

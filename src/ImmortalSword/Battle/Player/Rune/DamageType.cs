@@ -1,0 +1,10 @@
+namespace ImmortalSword.Battle.Player.Rune
+{
+    public enum DamageType
+    {
+        Constant,
+        Percent,
+        Fatal,
+        AveragePercent,
+    }
+}

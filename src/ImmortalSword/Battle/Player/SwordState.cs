@@ -1,0 +1,14 @@
+namespace ImmortalSword.Battle.Player
+{
+    /// <summary>
+    /// The order matters: EmitTween and every state after it count as launched.
+    /// </summary>
+    public enum SwordState
+    {
+        Idle,
+        Ready,
+        EmitTween,
+        EmitPhysic,
+        Immobility,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ImmortalSword.Media
+{
+    public enum SoundLayer
+    {
+        Default,
+    }
+}
