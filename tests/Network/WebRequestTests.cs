@@ -7,6 +7,7 @@ using Example;
 using GameServer;
 using ImmortalSword.Common;
 using ImmortalSword.LuaApi;
+using SelmeTix.Unity;
 using Tests.XLua;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -55,12 +56,10 @@ namespace Tests.Network
         {
             int calls = 0;
             _server.Answer("/save", r => new LocalServer.Reply { Status = ++calls == 1 ? 500 : 200, Body = Encoding.UTF8.GetBytes("saved") });
-            string reply = null;
+            DoLua("CS.C_UnityWebRequest.Instance:Post('" + Root + "/save', 'ab', function(uwr) saved = uwr.downloadHandler.text end)");
+            Wait(() => Lua<string>("saved") != null);
 
-            C_UnityWebRequest.Instance.Post(Root + "/save", new byte[] { 1, 2 }, uwr => reply = uwr.downloadHandler.text);
-            Wait(() => reply != null);
-
-            Assert.Equal("saved", reply);
+            Assert.Equal("saved", Lua<string>("saved"));
             Assert.Equal(2, _server.Requests.Count(r => r.Path == "/save"));
             Assert.Equal(2, Lua<int>("UIManager.opened.WaitingWind.layer"));
         }
@@ -73,11 +72,10 @@ namespace Tests.Network
                 local web = CS.C_UnityWebRequest.Instance
                 web:LuaToGet('" + Root + @"/notice', function(uwr) notice.lua = uwr.downloadHandler.text end)
                 web:SafeGet('" + Root + @"/notice', 'key', function(err, text) notice.safe = text end)");
-            string plain = null;
-            C_UnityWebRequest.Instance.Get(Root + "/notice", uwr => plain = uwr.downloadHandler.text);
-            Wait(() => plain != null && Lua<string>("notice.lua") != null && Lua<string>("notice.safe") != null);
+            DoLua("CS.C_UnityWebRequest.Instance:Get('" + Root + "/notice', function(uwr) notice.plain = uwr.downloadHandler.text end)");
+            Wait(() => Lua<string>("notice.plain") != null && Lua<string>("notice.lua") != null && Lua<string>("notice.safe") != null);
 
-            Assert.Equal("maintenance at 5", plain);
+            Assert.Equal("maintenance at 5", Lua<string>("notice.plain"));
             Assert.Equal("maintenance at 5", Lua<string>("notice.lua"));
             Assert.Equal("maintenance at 5", Lua<string>("notice.safe"));
             Assert.Contains(_server.Requests, r => r.Headers.ContainsKey("sign-token"));
@@ -87,23 +85,24 @@ namespace Tests.Network
         [Fact]
         public void ProtoBufPostCarriesTheHeaderAndRepliesAreReadBack()
         {
-            var web = C_UnityWebRequest.Instance;
-            var body = web.GetAllPostInfo(0x01020304, 77, 5, 6, new byte[] { 9, 8 });
-            Assert.Equal(20, body.Length);
-            Assert.Equal(new byte[] { 4, 3, 2, 1, 77, 0, 0, 0, 0, 0, 5, 0, 0, 0, 6, 0, 0, 0, 9, 8 }, body);
-
             _server.Answer("/proto", r => new LocalServer.Reply { Body = Frame(r.Body) });
-            UnityWebRequest reply = null;
-            web.LuaProtoBufPost(Root + "/proto", body, uwr => reply = (UnityWebRequest)uwr);
-            Wait(() => reply != null);
-            Assert.Equal(body, _server.Requests.Last().Body);
+            DoLua(@"proto = {}
+                local web = CS.C_UnityWebRequest.Instance
+                proto.body = web:GetAllPostInfo(0x01020304, 77, 5, 6, '\9\8')
+                web:LuaProtoBufPost('" + Root + @"/proto', proto.body, function(uwr)
+                    local reply = web:GetProtoToLua(uwr.downloadHandler.data)
+                    proto.msgId, proto.payload = reply.msgId, reply.proByte
+                end)");
+            Wait(() => Lua<object>("proto.msgId") != null);
 
-            var proto = web.GetProtoToLua(reply.downloadHandler.data);
-            Assert.Equal(77, proto.msgId);
-            Assert.Equal(new byte[] { 9, 8 }, proto.proByte);
+            var body = new byte[] { 4, 3, 2, 1, 77, 0, 0, 0, 0, 0, 5, 0, 0, 0, 6, 0, 0, 0, 9, 8 };
+            Assert.Equal(body, Lua<byte[]>("proto.body"));
+            Assert.Equal(body, _server.Requests.Last().Body);
+            Assert.Equal(77, Lua<int>("proto.msgId"));
+            Assert.Equal(new byte[] { 9, 8 }, Lua<byte[]>("proto.payload"));
 
             var header = new byte[] { 20, 0, 0, 0, 12, 0, 0, 0, 3, 4, 1, 0, 0, 0, 2, 0, 0, 0, 7, 7 };
-            var ws = web.GetWSProtoToLua(Frame(header));
+            var ws = C_UnityWebRequest.Instance.GetWSProtoToLua(Frame(header));
             Assert.Equal((20, 12, (ushort)3, (ushort)4, 1, 2), (ws.nMessageSize, ws.msgId, ws.uAssistantID, ws.uHandleCode, ws.dwParam, ws.uCheck));
             Assert.Equal(new byte[] { 7, 7 }, ws.proByte);
         }
@@ -126,19 +125,20 @@ namespace Tests.Network
             _server.Answer("/voice.wav", 200, Wav(8000, 800));
             _server.Answer("/upload", r => new LocalServer.Reply { Status = r.Method == "PUT" ? 200 : 405 });
 
-            var web = C_UnityWebRequest.Instance;
-            var file = Path.Combine(RunFolder, "downloads", "game.apk");
-            UnityWebRequest downloaded = null;
-            Texture2D texture = null;
-            AssetBundle bundle = null;
-            AudioClip clip = null;
-            bool? uploaded = null;
-            web.DownloadFile(Root + "/apk", file, uwr => downloaded = uwr);
-            web.GetTexture(Root + "/avatar.png", t => texture = t);
-            web.GetAssetBundle(Root + "/ui", b => bundle = b);
-            web.GetAudioClip(Root + "/voice.wav", c => clip = c);
-            web.UploadByPut(Root + "/upload", new byte[] { 1 }, ok => uploaded = ok);
-            Wait(() => downloaded != null && texture != null && bundle != null && clip != null && uploaded != null);
+            var file = Path.Combine(RunFolder, "downloads", "game.apk").Replace('\\', '/');
+            DoLua(@"got = {}
+                local web = CS.C_UnityWebRequest.Instance
+                web:DownloadFile('" + Root + @"/apk', '" + file + @"', function(uwr) got.file = uwr.responseCode end)
+                web:GetTexture('" + Root + @"/avatar.png', function(t) got.texture = t end)
+                web:GetAssetBundle('" + Root + @"/ui', function(b) got.bundle = b end)
+                web:GetAudioClip('" + Root + @"/voice.wav', function(c) got.clip = c end)
+                web:UploadByPut('" + Root + @"/upload', 'x', function(ok) got.uploaded = ok end)");
+            Wait(() => Lua<object>("got.file") != null && Lua<object>("got.texture") != null && Lua<object>("got.bundle") != null
+                && Lua<object>("got.clip") != null && Lua<object>("got.uploaded") != null);
+            var texture = Lua<Texture2D>("got.texture");
+            var bundle = Lua<AssetBundle>("got.bundle");
+            var clip = Lua<AudioClip>("got.clip");
+            var uploaded = Lua<bool>("got.uploaded");
 
             Assert.Equal("apk bytes", File.ReadAllText(file));
             Assert.Equal((3, 2), (texture.width, texture.height));
@@ -182,13 +182,14 @@ namespace Tests.Network
         public void RealNameRequestsSendTheirHeadersAndHandBackTheReply()
         {
             _server.Answer("/realname", r => new LocalServer.Reply { Body = Encoding.UTF8.GetBytes("verified " + r.Query) });
-            string viaCallback = null;
-            C_UnityWebRequest.Instance.RequestRealName("?id=7", text => viaCallback = text);
-            var result = C_UnityWebRequest.Instance.RequestRealName("?id=8");
-            Wait(() => viaCallback != null && !result.keepWaiting);
+            DoLua(@"realName = {}
+                local web = CS.C_UnityWebRequest.Instance
+                web:RequestRealName('?id=7', function(text) realName.callback = text end)
+                realName.result = web:RequestRealName('?id=8')");
+            Wait(() => Lua<string>("realName.callback") != null && !Lua<YieldResult<string>>("realName.result").keepWaiting);
 
-            Assert.Equal("verified ?id=7", viaCallback);
-            Assert.Equal("verified ?id=8", result.Value);
+            Assert.Equal("verified ?id=7", Lua<string>("realName.callback"));
+            Assert.Equal("verified ?id=8", Lua<YieldResult<string>>("realName.result").Value);
             Assert.All(_server.Requests, r => Assert.True(r.Headers.ContainsKey("GameID") && r.Headers.ContainsKey("Key")));
         }
 
