@@ -46,7 +46,8 @@ namespace DG.Tweening
         internal bool Advance(float dt)
         {
             _elapsed += dt;
-            float t = _duration > 0 ? Mathf.Clamp01(_elapsed / _duration) : 1;
+            // The tolerance absorbs float rounding of the summed frame times.
+            float t = _duration > 0 && _elapsed + 1e-4f < _duration ? _elapsed / _duration : 1;
             float eased = _ease == Ease.InSine ? 1 - (float)Math.Cos(t * Math.PI / 2) : t;
             _setter(t >= 1 ? _to : _from + (_to - _from) * eased);
             return t >= 1;

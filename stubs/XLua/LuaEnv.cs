@@ -20,7 +20,7 @@ namespace XLua
         internal const string SetKey = "xlua.settable";
 
         // CS: namespaces are plain tables resolved lazily; a name that is a loaded type becomes
-        // NLua's type proxy (static members with '.', calling it constructs; findType names the
+        // NLua's type proxy (static members with '.', calling it constructs; typeof gives its Type; findType names the
         // assembly, which NLua must load first). The searcher runs the custom loaders for
         // require. Returns the error handler and the protected helpers.
         private const string InitChunk = @"
@@ -39,6 +39,7 @@ local function space(prefix)
     end })
 end
 CS = space(nil)
+typeof = luanet.ctype
 print = function(...)
     local parts = table.pack(...)
     for i = 1, parts.n do parts[i] = tostring(parts[i]) end
