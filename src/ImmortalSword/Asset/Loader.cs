@@ -27,7 +27,8 @@ namespace ImmortalSword.Asset
             return Load("MonsterAtlas", result);
         }
 
-        public static YieldResult<MonsterUnit> LoadMonster(string kind, YieldResult<MonsterUnit> result)
+        // Monsters and props alike: T is the prefab's root unit (MonsterUnit, or PropUnit for "Buff").
+        public static YieldResult<T> LoadMonster<T>(string kind, YieldResult<T> result) where T : Unit
         {
             return Load("Monster/" + kind, result);
         }

@@ -15,4 +15,43 @@ end
 
 return {
     [2001] = skill(2001, 3, 50, { round_time_1 = 2 }),
+    -- Monster features (state_1 = FeatureType), ids 2100 + the type.
+    [2101] = skill(2101, 1, 0),                               -- Alpha: halo, see-through
+    [2102] = skill(2102, 2, 0),                               -- Absorb (DefenseFeature): Iron
+    [2103] = skill(2103, 3, 1, { round_time_1 = 2 }),         -- Devour: at most 1, every 2 rounds
+    [2104] = skill(2104, 4, 50, { target_1 = 101 }),          -- Division: two 101s of 50% max HP
+    [2105] = skill(2105, 5, 10, { round_time_1 = 1 }),        -- Recovery: 10% max HP a round
+    [2106] = skill(2106, 6, 0),                               -- Rotate
+    [2107] = skill(2107, 7, 20, { round_time_1 = 2 }),        -- Treat: 20% of the target's max HP
+    [2108] = skill(2108, 8, 0),                               -- CriticalHit: weak spot
+    [2109] = skill(2109, 9, 0),                               -- FastMove
+    [2110] = skill(2110, 10, 2, { round_time_1 = 3 }),        -- Shield: 2 rounds, every 3 rounds
+    [2111] = skill(2111, 11, 101),                            -- Burst: replaced by 101
+    [2112] = skill(2112, 12, 0),                              -- Cyclone: halo
+    [2113] = skill(2113, 13, 10, { round_time_1 = 2 }),       -- Suck: 10% of each neighbour's HP
+    [2114] = skill(2114, 14, 60),                             -- Shrink: scale 0.6
+    [2115] = skill(2115, 15, 50, { target_1 = 101, value_2 = 2, round_time_1 = 2 }), -- Summon: two 101s
+    [2116] = skill(2116, 16, 0, { target_1 = 317, round_time_1 = 2 }), -- Revive (the egg): hatches 317
+    [2117] = skill(2117, 17, 3, { target_1 = 316 }),          -- ReviveEgg: leaves egg 316 of 3 HP
+    [2118] = skill(2118, 18, 1, { round_time_1 = 1 }),        -- Immobility: holds 1 sword a round
+    -- Props (state_1 = the PropFactory key), ids 2200 + the key.
+    [2210] = skill(2210, 10, 100),                            -- LineHit: 100% of the sword's damage
+    [2211] = skill(2211, 11, 100),                            -- ColumnHit
+    [2212] = skill(2212, 12, 0),                              -- RandomReflect
+    [2213] = skill(2213, 13, 60),                             -- Split: copy of 60% damage
+    [2214] = skill(2214, 14, 0),                              -- Devour
+    [2227] = skill(2227, 27, 0),                              -- Add: one more sword
+    [2228] = skill(2228, 28, 30, { round_time_1 = 2 }),       -- Reinforce: +30% for 2 rounds
+    [2231] = skill(2231, 31, 100),                            -- Lightning
+    [2232] = skill(2232, 32, 15),                             -- Tornado: 15% of neighbours' max HP
+    [2233] = skill(2233, 33, 5, { round_time_1 = 2 }),        -- Fire: burn 5% for 2 rounds
+    [2236] = skill(2236, 36, 100),                            -- Mirror (emptied on purpose)
+    [2244] = skill(2244, 44, 0, { round_time_1 = 2 }),        -- Coin
+    [2245] = skill(2245, 45, 50, { round_time_1 = 2 }),       -- ReinforceNormal
+    [2246] = skill(2246, 46, 50, { round_time_1 = 2 }),       -- ReinforceExtra
+    [2247] = skill(2247, 47, 40, { round_time_1 = 2 }),       -- Separation: copies of 40% damage
+    [2248] = skill(2248, 48, 0, { round_time_1 = 1 }),        -- Sprint
+    [2249] = skill(2249, 49, 0, { round_time_1 = 2 }),        -- Charm
+    [2250] = skill(2250, 50, 0, { round_time_1 = 2 }),        -- DarkCloud
+    [2252] = skill(2252, 52, 50, { round_time_1 = 2 }),       -- ReinforceAll
 }

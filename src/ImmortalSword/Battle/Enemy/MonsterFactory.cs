@@ -106,6 +106,11 @@ namespace ImmortalSword.Battle.Enemy
             _smallPool = new PrefabPool<MonsterUnit>(_trans, monsterResult.Value, MaxPoolSize);
             yield return Loader.LoadMonster("Big", monsterResult);
             _bigPool = new PrefabPool<MonsterUnit>(_trans, monsterResult.Value, MaxPoolSize);
+            yield return Loader.LoadMonster("Boss", monsterResult);
+            _bossPool = new PrefabPool<MonsterUnit>(_trans, monsterResult.Value, MaxPoolSize);
+            var buffResult = new YieldResult<PropUnit>();
+            yield return Loader.LoadMonster("Buff", buffResult);
+            _buffPool = new PrefabPool<PropUnit>(_trans, buffResult.Value, MaxPoolSize);
 
 
             var featViewResult = Loader.LoadFeatureView(null);
@@ -141,6 +146,7 @@ namespace ImmortalSword.Battle.Enemy
             yield return PreheatSpawn();
             yield return PreheatSmall();
             yield return PreheatBig();
+            yield return PreheatBuff();
             _wait = null;
         }
 

@@ -3,7 +3,7 @@ using ImmortalSword.Battle.Player;
 namespace ImmortalSword.Battle.Enemy.Prop
 {
     /// <summary>
-    /// Registered for the Add prop sort; its effect is not written yet.
+    /// Gives the hero one more sword, launched from the hitting sword's place along its path.
     /// </summary>
     public class AddProp : BasicProp
     {
@@ -11,6 +11,7 @@ namespace ImmortalSword.Battle.Enemy.Prop
 
         protected override void OnTrigger(Sword sword)
         {
+            BattleSystem.Immortal.AddSword(sword.LocalPosition, sword.Direction);
         }
     }
 }

@@ -7,12 +7,13 @@ namespace ImmortalSword.Battle.Enemy.Reorder
 {
     /// <summary>
     /// Moves every unit to a random free cell of the visible lanes, never in front of the current
-    /// front line. A unit that fits nowhere keeps its cell.
+    /// front line. If one unit fits nowhere, every unit keeps its cell.
     /// </summary>
     public class RandomMove : IReorderRule
     {
         private readonly List<Unit> _units = new List<Unit>();
         private readonly List<Vector2Int> _slots = new List<Vector2Int>();
+        private readonly List<Vector2Int> _cells = new List<Vector2Int>();
 
         public void Reorder(UnitBoard board)
         {
@@ -22,9 +23,6 @@ namespace ImmortalSword.Battle.Enemy.Reorder
                 _units.Add(unit);
                 front = Math.Min(front, unit.Line - unit.Size + 1);
             }
-            foreach (var unit in _units) board.Remove(unit);
-            board.FindEmptyCells(_slots);
-            _slots.RemoveAll(s => s.y < front);
             // Random placing order, so no unit is favoured by its position in the list.
             for (var i = _units.Count - 1; i > 0; i--)
             {
@@ -33,18 +31,35 @@ namespace ImmortalSword.Battle.Enemy.Reorder
             }
             foreach (var unit in _units)
             {
+                _cells.Add(new Vector2Int(unit.Column, unit.Line));
+                board.Remove(unit);
+            }
+            board.FindEmptyCells(_slots);
+            var placed = true;
+            for (var u = 0; u < _units.Count && placed; u++)
+            {
+                var unit = _units[u];
                 var start = _slots.Count > 0 ? Random.Range(0, _slots.Count) : 0;
-                var placed = false;
+                placed = false;
                 for (var i = 0; i < _slots.Count && !placed; i++)
                 {
                     var slot = _slots[(start + i) % _slots.Count];
-                    placed = board.Fits(slot.y, slot.x, unit.Size);
+                    // The unit's front tip, not only its anchor, stays behind the front line.
+                    placed = slot.y - unit.Size + 1 >= front && board.Fits(slot.y, slot.x, unit.Size);
                     if (placed) board.Add(unit, slot.y, slot.x);
                 }
-                if (!placed) board.Add(unit, unit.Line, unit.Column);
             }
+            // Putting a unit back in its old cell could overlap one already moved there.
+            if (!placed) Restore(board);
             _units.Clear();
             _slots.Clear();
+            _cells.Clear();
+        }
+
+        private void Restore(UnitBoard board)
+        {
+            foreach (var unit in _units) board.Remove(unit);
+            for (var i = 0; i < _units.Count; i++) board.Add(_units[i], _cells[i].y, _cells[i].x);
         }
     }
 }
