@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Text;
 using GameServer;
+using ImmortalSword.Battle;
 using UnityEngine;
 
 namespace Example
 {
     /// <summary>
     /// dotnet run --project example -- launch [--frames N]
+    /// dotnet run --project example -- battle [touches.txt] [--frames N]
     /// </summary>
     public static class Program
     {
@@ -15,7 +20,7 @@ namespace Example
         public static int Main(string[] args)
         {
             string mode = args.Length > 0 ? args[0] : "launch";
-            int frames = 600;
+            int frames = mode == "battle" ? 6000 : 600;
             int index = Array.IndexOf(args, "--frames");
             if (index >= 0 && index + 1 < args.Length)
             {
@@ -30,8 +35,10 @@ namespace Example
                 {
                     case "launch":
                         return Launch(frames);
+                    case "battle":
+                        return Battle(args.Length > 1 && args[1] != "--frames" ? args[1] : null, frames);
                     default:
-                        Console.Error.WriteLine("usage: launch [--frames N]");
+                        Console.Error.WriteLine("usage: launch [--frames N] | battle [touches.txt] [--frames N]");
                         return 2;
                 }
             }
@@ -53,6 +60,40 @@ namespace Example
                 Console.WriteLine("[Device] " + call);
             }
             Console.WriteLine("Launched: app " + ImmortalSword.Game.AppVersion + ", resources " + ImmortalSword.Game.ResVersion);
+            return 0;
+        }
+
+        /// <summary>
+        /// After the launch: the battle scene, a game started as the Lua screen does, then frames until the game is
+        /// over (the controller is switched off) or the limit. A touches file holds lines "frame x y down|up":
+        /// the finger at screen pixel (x, y) from the bottom left, pressed (or moved while pressed) or lifted, at that
+        /// frame of the game; '#' starts a comment.
+        /// </summary>
+        private static int Battle(string touchesFile, int frames)
+        {
+            var touches = touchesFile == null ? new List<string[]>() : File.ReadLines(touchesFile)
+                .Select(l => l.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(p => p.Length == 4).ToList();
+            int code = Launch(2000);
+            if (code != 0)
+            {
+                return code;
+            }
+
+            BattleScene.Load();
+            BattleScene.StartGame();
+            int frame = 0;
+            for (; frame < frames && BattleSystem.Controller.enabled; frame++)
+            {
+                foreach (var t in touches.Where(t => int.Parse(t[0]) == frame))
+                {
+                    Console.WriteLine($"[Touch] frame {frame}: {t[1]} {t[2]} {t[3]}");
+                    InputFeed.Touch(new Vector2(float.Parse(t[1]), float.Parse(t[2])), t[3] == "down");
+                }
+
+                Host.Frame();
+            }
+
+            Console.WriteLine(frame < frames ? $"Battle over after {frame} frames" : $"Frame limit of {frames} reached");
             return 0;
         }
     }

@@ -2,6 +2,7 @@ using AssetBundles;
 using ImmortalSword.Battle.Config;
 using ImmortalSword.Battle.Enemy;
 using ImmortalSword.Battle.Player;
+using SelmeTix.Time;
 using SelmeTix.Unity;
 using UnityEngine;
 using UnityEngine.U2D;
@@ -10,8 +11,10 @@ namespace ImmortalSword.Asset
 {
     /// <summary>
     /// Loads the battle's assets from the "battle" bundle. Each call resets the result it is given
-    /// (or makes one) and completes it with the asset, or null when the asset is missing; the
-    /// bundle is read at once, so the result is already complete on return.
+    /// (or makes one) and completes it with the asset, or null when the asset is missing, on the
+    /// next frame as a bundle load would: the callers' coroutines rely on it (MonsterFactory's
+    /// loading must not end inside its Awake). Effects alone complete at once, for Effect plays
+    /// them in the same call.
     /// </summary>
     public static class Loader
     {
@@ -66,10 +69,10 @@ namespace ImmortalSword.Asset
         // The asset name is the effect's path in the Lua effect table.
         public static YieldResult<GameObject> LoadEffect(string path, YieldResult<GameObject> result)
         {
-            return Load(path, result);
+            return Load(path, result, true);
         }
 
-        private static YieldResult<T> Load<T>(string assetName, YieldResult<T> result) where T : Object
+        private static YieldResult<T> Load<T>(string assetName, YieldResult<T> result, bool atOnce = false) where T : Object
         {
             result ??= new YieldResult<T>();
             result.Reset();
@@ -81,7 +84,14 @@ namespace ImmortalSword.Asset
             {
                 Debug.LogError($"Asset not found: {BundleName}/{assetName} ({typeof(T).Name})");
             }
-            result.Complete(value);
+            if (atOnce)
+            {
+                result.Complete(value);
+            }
+            else
+            {
+                Timer.SetTimeout(0f, () => result.Complete(value), true);
+            }
             return result;
         }
     }

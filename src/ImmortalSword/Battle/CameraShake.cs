@@ -3,8 +3,9 @@ using UnityEngine;
 namespace ImmortalSword.Battle
 {
     /// <summary>
-    /// Shakes its own transform once each time BisOnShake is set, then clears the flag. A shake
-    /// started during another restarts it around the same rest position.
+    /// Shakes its own transform once each time BisOnShake is set, then clears the flag; the
+    /// player's HitShakeEnable switch drops the shake. A shake started during another restarts it
+    /// around the same rest position.
     /// </summary>
     public class CameraShake : MonoBehaviour
     {
@@ -18,6 +19,11 @@ namespace ImmortalSword.Battle
 
         private void Update()
         {
+            if (BisOnShake && !Game.GraphicsConfig.HitShakeEnable)
+            {
+                BisOnShake = false;
+            }
+
             if (BisOnShake)
             {
                 BisOnShake = false;

@@ -60,8 +60,8 @@ namespace ImmortalSword.Media
         }
 
         /// <summary>
-        /// The shake flag is set even when the death effect itself is disabled, so graphics
-        /// settings never suppress the camera shake.
+        /// The shake flag is set even when the death effect itself is disabled; only the shake
+        /// switch (HitShakeEnable, read by CameraShake) drops the shake.
         /// </summary>
         public static void PlayHitDead(Vector2 pos)
         {

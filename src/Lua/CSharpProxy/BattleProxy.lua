@@ -1,4 +1,8 @@
--- IBattleProxy: the battle's events from the C# side. Each handler logs what it receives.
+-- IBattleProxy: the battle's events from the C# side. Each handler logs what it receives; SpawnMonsters also
+-- spawns the stage's lines, one per monster round.
+local Stage = require 'Data.Stage'
+local Player = require 'Data.Player'
+
 local BattleProxy = {}
 
 local function handler(name)
@@ -8,16 +12,37 @@ local function handler(name)
 end
 
 for _, name in ipairs({
-    'Initial', 'Release', 'OnGameInit', 'OnGameStart', 'OnPlayerRoundStart', 'SkipSpawnMonsters',
+    'Initial', 'Release', 'OnGameStart', 'OnPlayerRoundStart', 'SkipSpawnMonsters',
     'OnAlertChanged', 'OnGameOver', 'OnGameRelease', 'OnHitUnit', 'OnMonsterUpdateHp', 'OnMonsterDead',
     'OnLegionRetreat', 'OnAddSword', 'OnSplitSword', 'OnEmitStart', 'OnRuneCasted', 'OnBuffDisable',
-    'AddMaxTotalHp', 'AddTotalHp', 'SpawnMonsters',
+    'AddMaxTotalHp', 'AddTotalHp',
 }) do
     BattleProxy[name] = handler(name)
 end
 
 function BattleProxy:OnBuffEnable(buff, round, position)
     Log('BattleProxy.OnBuffEnable', buff, round, position.x, position.y, position.z)
+end
+
+function BattleProxy:OnGameInit()
+    Log('BattleProxy.OnGameInit')
+    self.line = 0
+end
+
+-- nextLn: the legion line behind the last one; tailLn: the last line; then the sizes of the units on the tail
+-- line's six columns (0 empty). A tail that has fallen in front of the spawn line gets the next line right
+-- behind it, sliding down from the spawn line.
+function BattleProxy:SpawnMonsters(nextLn, tailLn, ...)
+    Log('BattleProxy.SpawnMonsters', nextLn, tailLn, ...)
+    local LuaBattle = CS.ImmortalSword.LuaApi.LuaBattle
+    self.line = (self.line or 0) + 1
+    local line = Stage[Player.stage].lines[self.line]
+    if line and nextLn > tailLn + 1 then
+        LuaBattle.SpawnBrokenLine(nextLn - tailLn - 1, table.unpack(line))
+    elseif line then
+        LuaBattle.SpawnNewLine(table.unpack(line))
+    end
+    LuaBattle.MonsterAdvance(1)
 end
 
 return BattleProxy

@@ -840,6 +840,7 @@ namespace ImmortalSword.Battle.Enemy
 
         private void OnMoveComplete()
         {
+            UpdateAlert();
             // Props that reach the end line are removed before the loss check, so only monsters
             // reaching the bottom end the game.
             if (_board.PropReachTerminus) RemoveTerminusProps();
