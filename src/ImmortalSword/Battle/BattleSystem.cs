@@ -402,6 +402,7 @@ namespace ImmortalSword.Battle
 
             _battleStarted = true;
             Controller.OnGameRevive();
+            MonsterLegion.OnGameRevive();
         }
 
 
