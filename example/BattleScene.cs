@@ -72,7 +72,7 @@ namespace Example
 
             var cluster = Node("FactoryCluster", t);
             var monster = Add<MonsterFactory>(Node("MonsterFactory", cluster.transform), ("smallPreheat", 2), ("bigPreheat", 1),
-                ("randomShapes", new[] { ShapeType.Circle, ShapeType.Square, ShapeType.Triangle, ShapeType.Pentagon, ShapeType.Hexagon }));
+                ("buffPreheat", 2), ("randomShapes", new[] { ShapeType.Circle, ShapeType.Square, ShapeType.Triangle, ShapeType.Pentagon, ShapeType.Hexagon }));
             var sword = Node("SwordFactory", cluster.transform).AddComponent<SwordFactory>();
             var damage = Node("DamageFactory", cluster.transform).AddComponent<DamageFactory>();
             Add<FactoryCluster>(cluster, ("monster", monster), ("sword", sword), ("damage", damage));
@@ -114,19 +114,22 @@ namespace Example
             // A pulse: out and back over the tween.
             var pulse = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
             args.scene = new SceneConfig();
-            // A returning sword turns fast enough to reach its slot on the ring (0.8) rather than circle it: at its
-            // slowest it turns on a radius of 5 / 4pi = 0.4.
-            args.sword = new SwordConfig { recycleAngleSpeed = 720, recycleMinSpeed = 5 };
+            // A returning sword turns fast enough to reach its slot on the ring (0.8), and a copy the ring's centre,
+            // rather than circle it: at its slowest it turns on a radius of 5 / 20pi = 0.08, within the 0.1 of arrival.
+            args.sword = new SwordConfig { recycleAngleSpeed = 3600, recycleMinSpeed = 5 };
             args.immortal = new ImmortalConfig();
+            // The legion's round event (features counting rounds) comes at each round start and, in a round that drags
+            // on, every 30 s.
             args.monster = new MonsterConfig
             {
-                scaleCurve = pulse, hurtCurve = pulse, iconDissolveMat = dissolve, borderDissolveMat = dissolve
+                roundInterval = 30, scaleCurve = pulse, hurtCurve = pulse, iconDissolveMat = dissolve,
+                borderDissolveMat = dissolve
             };
             Register("BattleArgs", args);
             AssetBundle.Register(Bundle, "MonsterAtlas", new SpriteAtlas());
             Register("Monster/Small", MonsterPrefab("Small"));
             Register("Monster/Big", MonsterPrefab("Big"));
-            Register("Monster/Boss", MonsterPrefab("Boss"));
+            Register("Monster/Boss", MonsterPrefab("Boss", true));
             // A prop: a trigger the swords fly through.
             var prop = Host.NewPrefab("Buff");
             prop.layer = LayerMask.NameToLayer("Prop");
@@ -147,6 +150,7 @@ namespace Example
             }
 
             Register("Hero/Hero01", Host.NewPrefab("Hero01").AddComponent<Animator>());
+            Register("Hero/Hero02", Host.NewPrefab("Hero02").AddComponent<Animator>());
             Register("Sword/Sword01", SwordPrefab("Sword01"));
             Register("Sword/Sword02", SwordPrefab("Sword02"));
             foreach (var name in new[] { "spring", "summer", "autumn", "winter", "night" })
@@ -159,9 +163,14 @@ namespace Example
             Register("Effect/dead", Host.NewPrefab("dead"));
             Register("Effect/smoke", Host.NewPrefab("smoke"));
             Register("Effect/season", Host.NewPrefab("season"));
+            foreach (var name in new[] { "chain", "column", "line", "xlight", "rune", "runehit", "web", "wind", "light" })
+            {
+                Register("Effect/" + name, Host.NewPrefab(name));
+            }
         }
 
-        private static MonsterUnit MonsterPrefab(string name)
+        // A boss keeps one unturned square border, along which its weak point moves; the others get random turned ones.
+        private static MonsterUnit MonsterPrefab(string name, bool boss = false)
         {
             var go = Host.NewPrefab(name);
             var t = go.transform;
@@ -173,7 +182,8 @@ namespace Example
             return Add<MonsterUnit>(go, ("sprIcon", Node("Icon", view.transform).AddComponent<SpriteRenderer>()),
                 ("anim", go.AddComponent<Animator>()), ("sprTopIcon", Node("TopIcon", view.transform).AddComponent<SpriteRenderer>()),
                 ("viewNode", view.transform), ("borderNode", Node("Border", t).transform), ("hpNode", hp.transform),
-                ("hpView", Add<HpView>(hp, ("hpNumber", number))), ("redPacketNode", redPacket));
+                ("hpView", Add<HpView>(hp, ("hpNumber", number))), ("redPacketNode", redPacket),
+                ("randomShape", !boss), ("specifyShape", ShapeType.Square));
         }
 
         // A cell is 1.1 x 0.95: a circle of radius 0.45 or a square of 0.8 (polygons stand in as circles).

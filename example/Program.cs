@@ -11,7 +11,7 @@ namespace Example
 {
     /// <summary>
     /// dotnet run --project example -- launch [--frames N]
-    /// dotnet run --project example -- battle [touches.txt] [--frames N]
+    /// dotnet run --project example -- battle [touches.txt] [--frames N] [--rune ID] [--stage N]
     /// </summary>
     public static class Program
     {
@@ -26,6 +26,10 @@ namespace Example
             {
                 frames = int.Parse(args[index + 1]);
             }
+            index = Array.IndexOf(args, "--rune");
+            string rune = index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+            index = Array.IndexOf(args, "--stage");
+            int stage = index >= 0 && index + 1 < args.Length ? int.Parse(args[index + 1]) : 1;
 
             // The game's servers are not here: the stand-in answers on the settings' address.
             using (var server = new LocalServer(ServerRoot))
@@ -36,9 +40,9 @@ namespace Example
                     case "launch":
                         return Launch(frames);
                     case "battle":
-                        return Battle(args.Length > 1 && args[1] != "--frames" ? args[1] : null, frames);
+                        return Battle(args.Length > 1 && !args[1].StartsWith("--") ? args[1] : null, frames, rune, stage);
                     default:
-                        Console.Error.WriteLine("usage: launch [--frames N] | battle [touches.txt] [--frames N]");
+                        Console.Error.WriteLine("usage: launch [--frames N] | battle [touches.txt] [--frames N] [--rune ID] [--stage N]");
                         return 2;
                 }
             }
@@ -69,7 +73,7 @@ namespace Example
         /// the finger at screen pixel (x, y) from the bottom left, pressed (or moved while pressed) or lifted, at that
         /// frame of the game; '#' starts a comment.
         /// </summary>
-        private static int Battle(string touchesFile, int frames)
+        private static int Battle(string touchesFile, int frames, string rune, int stage)
         {
             var touches = touchesFile == null ? new List<string[]>() : File.ReadLines(touchesFile)
                 .Select(l => l.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(p => p.Length == 4).ToList();
@@ -80,6 +84,13 @@ namespace Example
             }
 
             BattleScene.Load();
+            if (rune != null)
+            {
+                // The Lua proxy adds it to the first sword and casts it on the first player round.
+                ImmortalSword.XLua.LuaHelper.DoString("CSharpProxy.BattleProxy.rune = " + uint.Parse(rune));
+            }
+            // The stage the player picked, as the stage-select screen sets it.
+            ImmortalSword.XLua.LuaHelper.DoString("require('Data.Player').stage = " + stage);
             BattleScene.StartGame();
             int frame = 0;
             for (; frame < frames && BattleSystem.Controller.enabled; frame++)

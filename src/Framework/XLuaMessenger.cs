@@ -26,6 +26,16 @@ public static class XLuaMessenger
     {
         if (_listeners.TryGetValue(eventName, out var handlers) && handlers != null)
         {
+            // Lua numbers arrive as long or double: each takes the type of the listeners' parameter.
+            var parameters = handlers.Method.GetParameters();
+            for (var i = 0; i < args.Length && i < parameters.Length; i++)
+            {
+                if (args[i] is IConvertible && parameters[i].ParameterType.IsPrimitive)
+                {
+                    args[i] = Convert.ChangeType(args[i], parameters[i].ParameterType);
+                }
+            }
+
             handlers.DynamicInvoke(args);
         }
     }

@@ -27,6 +27,7 @@ namespace Tests.Battle
             {
                 (typeof(BattleSystem), "_luaProxy", null), (typeof(BattleSystem), "_battleEntered", false),
                 (typeof(BattleSystem), "_battleStarted", false), (typeof(Game), "_graphicsConfig", null),
+                (typeof(SeasonController), "_seasonSwitchEnable", true), (typeof(SeasonController), "_seasonEffectEnable", true),
             })
             {
                 type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);

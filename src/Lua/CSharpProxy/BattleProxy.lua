@@ -12,9 +12,9 @@ local function handler(name)
 end
 
 for _, name in ipairs({
-    'Initial', 'Release', 'OnGameStart', 'OnPlayerRoundStart', 'SkipSpawnMonsters',
+    'Initial', 'Release', 'OnGameStart', 'SkipSpawnMonsters',
     'OnAlertChanged', 'OnGameOver', 'OnGameRelease', 'OnHitUnit', 'OnMonsterUpdateHp', 'OnMonsterDead',
-    'OnLegionRetreat', 'OnAddSword', 'OnSplitSword', 'OnEmitStart', 'OnRuneCasted', 'OnBuffDisable',
+    'OnLegionRetreat', 'OnAddSword', 'OnSplitSword', 'OnEmitStart', 'OnBuffDisable',
     'AddMaxTotalHp', 'AddTotalHp',
 }) do
     BattleProxy[name] = handler(name)
@@ -22,6 +22,25 @@ end
 
 function BattleProxy:OnBuffEnable(buff, round, position)
     Log('BattleProxy.OnBuffEnable', buff, round, position.x, position.y, position.z)
+end
+
+-- A rune the start asked for (BattleProxy.rune) is added to the first sword and cast a moment into the first
+-- player round, as the rune button would.
+function BattleProxy:OnPlayerRoundStart()
+    Log('BattleProxy.OnPlayerRoundStart')
+    local rune = self.rune
+    if rune then
+        self.rune = nil
+        local LuaBattle = CS.ImmortalSword.LuaApi.LuaBattle
+        LuaBattle.AddRune(rune, 1, 0, 0, 0, 0)
+        CS.SelmeTix.Time.Timer.SetTimeout(0.2, function() LuaBattle.CastRune(rune) end)
+    end
+end
+
+-- The screen shows the cast rune, then lets it go on.
+function BattleProxy:OnRuneCasted(id)
+    Log('BattleProxy.OnRuneCasted', id)
+    CS.ImmortalSword.LuaApi.LuaBattle.ContinueRune()
 end
 
 function BattleProxy:OnGameInit()
@@ -36,11 +55,19 @@ function BattleProxy:SpawnMonsters(nextLn, tailLn, ...)
     Log('BattleProxy.SpawnMonsters', nextLn, tailLn, ...)
     local LuaBattle = CS.ImmortalSword.LuaApi.LuaBattle
     self.line = (self.line or 0) + 1
-    local line = Stage[Player.stage].lines[self.line]
+    local stage = Stage[Player.stage]
+    local line = stage.lines[self.line]
     if line and nextLn > tailLn + 1 then
         LuaBattle.SpawnBrokenLine(nextLn - tailLn - 1, table.unpack(line))
     elseif line then
         LuaBattle.SpawnNewLine(table.unpack(line))
+    end
+    -- A stage may bring its boss and its three fixed props with one of its lines.
+    if stage.boss and stage.boss.line == self.line then
+        LuaBattle.SpawnBoss(stage.boss.id, stage.boss.hp)
+    end
+    if stage.fixed_props and stage.fixed_props[self.line] then
+        LuaBattle.SpawnFixedProps(table.unpack(stage.fixed_props[self.line]))
     end
     LuaBattle.MonsterAdvance(1)
 end

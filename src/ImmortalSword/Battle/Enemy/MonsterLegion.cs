@@ -440,7 +440,7 @@ namespace ImmortalSword.Battle.Enemy
         public void GetAllMonster(ICollection<MonsterUnit> results)
         {
             if (_boss != null) results.Add(_boss);
-            foreach (var unit in _colliderMap.Values)
+            foreach (var unit in _board.AllUnits())
             {
                 if (unit is MonsterUnit m && m.Alive) results.Add(m);
             }

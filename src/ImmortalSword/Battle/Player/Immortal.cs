@@ -484,6 +484,7 @@ namespace ImmortalSword.Battle.Player
         {
             PlayMotion(HashIdle);
             RecycleAll();
+            ReleaseRune();
             _copyList.Clear();
             _buffs.Clear();
 
@@ -670,7 +671,7 @@ namespace ImmortalSword.Battle.Player
                 yield return new WaitWhile(_swordFactory.IsLoading);
             }
 
-            while (_swordAmount != _swordFactory.SwordCount)
+            while (_swordAmount < _swordFactory.SwordCount)
             {
                 yield return null;
             }
@@ -914,7 +915,11 @@ namespace ImmortalSword.Battle.Player
                 // Copy swords are counted apart and removed when they return, not kept in the
                 // sword list.
                 copy.Initial(_onSwordRecycleComplete, true, true);
-                copy.Emit(sep, separation.Dest, separation.Direction);
+                // A copy flies its aimed line; never aimed, it takes its path in the fan from its own point.
+                var dest = separation.Dest;
+                var dir = separation.Direction;
+                if (dir == Vector3.zero) BattleSystem.Controller.GetAnimResult(_emitAmount - 1, _swordAmount, sep, out dest, out dir);
+                copy.Emit(sep, dest, dir);
                 _copyList.Add(copy);
                 _copyAmount += 1;
             }
