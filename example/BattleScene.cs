@@ -77,10 +77,12 @@ namespace Example
             var damage = Node("DamageFactory", cluster.transform).AddComponent<DamageFactory>();
             Add<FactoryCluster>(cluster, ("monster", monster), ("sword", sword), ("damage", damage));
 
-            // The top wall: MonsterLegion places it under the spawn line at the board's left edge.
+            // The top wall: MonsterLegion places it under the spawn line at the board's left edge and makes it half a
+            // cell tall; its collider rests on the spawn line (1.25 cells up), so the empty spawn line the mirror copies
+            // leave from is in play.
             var legion = Node("MonsterLegion", t);
             var topWall = Box(Node("TopWall", legion.transform, WallLayer), new Vector2(7.2f, 1));
-            topWall.offset = new Vector2(3.575f, 0);
+            topWall.offset = new Vector2(3.575f, 1.1875f);
             Add<MonsterLegion>(legion, ("fixedNode", Node("Fixed", legion.transform).transform),
                 ("movableNode", Node("Movable", legion.transform).transform), ("topWall", topWall));
 

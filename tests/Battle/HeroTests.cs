@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using ImmortalSword.Battle;
@@ -10,7 +11,7 @@ namespace Tests.Battle
     /// <summary>
     /// The hero and its swords follow the player's data (Data/Player.lua) when Lua asks them to.
     /// </summary>
-    public class HeroTests : BattleWorld
+    public class HeroTests : ContentWorld
     {
         // What a Lua screen does when the player unlocks the next sword.
         private const string Unlock = "local P = require('Data.Player') "
@@ -61,6 +62,32 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void SeparatedCopiesFlyTheirOwnAimedLines()
+        {
+            StartToPlayerRound();
+            // The Separation prop, hit: the buff splits the hero off two copies; a finished rune arms the aim.
+            Hit(Legion.SpawnOne(3015, 0, -1, 1));
+            BattleSystem.OnRuneCompleted();
+            InputFeed.Tap(new Vector2(160, 640));
+            // Each copy's direction as first seen; the list holds each sword's copies in separation order.
+            var copies = Field<List<Sword>>(BattleSystem.Immortal, "_copyList");
+            var launched = new List<Vector2>();
+            RunUntil(() =>
+            {
+                launched.AddRange(copies.Skip(launched.Count).Select(c => c.Direction));
+                return launched.Count == 6;
+            }, 60);
+            var drawers = Field<LineDrawer[]>(BattleSystem.Controller, "_lindDrawers");
+            for (var i = 0; i < launched.Count; i++)
+            {
+                Near(drawers[1 + i % 2].Direction, launched[i]);
+            }
+            // Not the fan (-70, 0 and 70 degrees): 26 degrees left of up.
+            Near(new Vector2(-0.4384f, 0.8988f), launched[0]);
+            RunUntil(() => Calls("OnPlayerRoundStart").Length == 2);
+        }
+
+        [Fact]
         public void MirrorCopiesLeaveTheTopOfTheBoardAlongTheAimMirrored()
         {
             StartToPlayerRound();
@@ -68,7 +95,7 @@ namespace Tests.Battle
             RunLua("LuaBattle.AddRune(4019, 1, 0, 0, 0, 0) LuaBattle.CastRune(4019)");
             // (160, 640) is 26 degrees left of up from the emit point; the mirror flies 26 degrees left of down.
             InputFeed.Tap(new Vector2(160, 640));
-            // Each copy as first seen, on the frame it leaves the mirror point half a cell above the top wall.
+            // Each copy as first seen, on the frame it leaves the mirror point: the spawn line's centre, over the screen.
             var launched = new System.Collections.Generic.Dictionary<Sword, (Vector2 dir, Vector3 at, int damage)>();
             RunUntil(() =>
             {
@@ -81,6 +108,26 @@ namespace Tests.Battle
             Assert.Equal(new[] { 10, 11, 12 }, launched.Values.Select(c => c.damage).OrderBy(d => d));
             Assert.All(launched.Values, c => Near(new Vector2(-0.4384f, -0.8988f), c.dir));
             Assert.All(launched.Values, c => Assert.True(c.at.y > 6.6f));
+            RunUntil(() => Calls("OnPlayerRoundStart").Length == 2);
+        }
+
+        [Fact]
+        public void NeverAimedMirrorCopiesFlyTheFanMirroredAndComeBack()
+        {
+            StartToPlayerRound();
+            RunLua("LuaBattle.AddRune(4019, 1, 0, 0, 0, 0) LuaBattle.CastRune(4019)");
+            // Nobody aims: the hero launches its fan (-70, 0 and 70 degrees from up), each copy its sword's line downward.
+            var copies = Field<List<Sword>>(BattleSystem.Immortal, "_copyList");
+            var launched = new List<Vector2>();
+            RunUntil(() =>
+            {
+                launched.AddRange(copies.Skip(launched.Count).Select(c => c.Direction));
+                return launched.Count == 3;
+            }, 120);
+            Near(new Vector2(-0.9397f, -0.342f), launched[0]);
+            Near(new Vector2(0, -1), launched[1]);
+            Near(new Vector2(0.9397f, -0.342f), launched[2]);
+            RunUntil(() => Calls("OnPlayerRoundStart").Length == 2);
         }
     }
 }

@@ -930,7 +930,17 @@ namespace ImmortalSword.Battle.Player
             var mirror = _mirrorEmitData.EmitPoint;
             var copy = _swordFactory.Get(sword.Index, swordRoot, mirror, _mirrorEmitData.DamageRatio);
             copy.Initial(_onSwordRecycleComplete, true, true);
-            copy.Emit(mirror, _mirrorEmitData.Dest, _mirrorEmitData.Direction);
+            var dest = _mirrorEmitData.Dest;
+            var dir = _mirrorEmitData.Direction;
+            // Never aimed, the copy flies the sword's line mirrored downward, as the mirror line is drawn.
+            if (dir == Vector3.zero)
+            {
+                dir = new Vector3(sword.Direction.x, -sword.Direction.y, 0f);
+                var radius = BattleSystem.Args.sword.radius;
+                var hit = Physics2D.CircleCast(mirror, radius, dir, Controller.RaycastDistance, CustomLayer.ReflectMask);
+                dest = hit.point + hit.normal * radius;
+            }
+            copy.Emit(mirror, dest, dir);
             _copyList.Add(copy);
             _copyAmount += 1;
         }
