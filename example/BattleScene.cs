@@ -165,7 +165,10 @@ namespace Example
             Register("Effect/dead", Host.NewPrefab("dead"));
             Register("Effect/smoke", Host.NewPrefab("smoke"));
             Register("Effect/season", Host.NewPrefab("season"));
-            foreach (var name in new[] { "chain", "column", "line", "xlight", "rune", "runehit", "web", "wind", "light" })
+            // Missing art: every other effect is a blank placeholder.
+            foreach (var name in new[] { "chain", "column", "line", "xlight", "rune", "runehit", "web", "wind", "light", "coin",
+                "darkcloud", "reinforce", "tornado", "shield", "freeze", "seal", "summon", "revivelight", "revive", "devour",
+                "buffdevour", "move", "suck", "alpha", "seckill", "treatline", "heal" })
             {
                 Register("Effect/" + name, Host.NewPrefab(name));
             }

@@ -22,4 +22,25 @@ return {
     [4102] = 'Effect/web',
     [4103] = 'Effect/wind',
     [4104] = 'Effect/light',
+    -- Hero buffs and props: coin, dark cloud, reinforce, tornado; monster buffs: shield, freeze, seal.
+    [1101] = 'Effect/coin',
+    [1102] = 'Effect/darkcloud',
+    [1104] = 'Effect/reinforce',
+    [1310] = 'Effect/tornado',
+    [1105] = 'Effect/shield',
+    [1304] = 'Effect/freeze',
+    [1306] = 'Effect/seal',
+    -- Monster features: summon, fire revive light, revive, devour, buff devour, move, suck, alpha, sec-kill, treat
+    -- line, heal.
+    [1201] = 'Effect/summon',
+    [1202] = 'Effect/revivelight',
+    [1203] = 'Effect/revive',
+    [1204] = 'Effect/devour',
+    [1205] = 'Effect/buffdevour',
+    [1207] = 'Effect/move',
+    [1208] = 'Effect/suck',
+    [1209] = 'Effect/alpha',
+    [1210] = 'Effect/seckill',
+    [1211] = 'Effect/treatline',
+    [1212] = 'Effect/heal',
 }
