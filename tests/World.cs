@@ -21,6 +21,25 @@ namespace Tests
             Host.Reset(RunFolder);
         }
 
+        /// <summary>
+        /// What the engine's log printed while act ran.
+        /// </summary>
+        protected static string CaptureLog(Action act)
+        {
+            var saved = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Console.SetOut(saved);
+            }
+            return log.ToString();
+        }
+
         public virtual void Dispose()
         {
             Host.Reset(RunFolder);

@@ -79,7 +79,7 @@ namespace Tests.UI
             Assert.Equal(15f, camera.orthographicSize);
 
             new GameObject("Alone").AddComponent<CameraProjector>();
-            Assert.Contains("NullReferenceException", Ui.Log(Host.Frame));
+            Assert.Contains("NullReferenceException", CaptureLog(Host.Frame));
         }
 
         [Fact]
@@ -110,7 +110,7 @@ namespace Tests.UI
         [Fact]
         public void TimeDebugPrintsTheGapsBetweenRecordsAndStartsOver()
         {
-            string log = Ui.Log(() =>
+            string log = CaptureLog(() =>
             {
                 TimeDebug.Record();
                 System.Threading.Thread.Sleep(30);
@@ -121,7 +121,7 @@ namespace Tests.UI
             Assert.Equal(new[] { "load", "1", "2" }, lines.Select(l => l.Split(" : ")[0]));
             Assert.True(double.Parse(lines[1].Split(" : ")[1]) >= 25);
 
-            Assert.Equal("again", Ui.Log(() => TimeDebug.Print("again")).Trim());
+            Assert.Equal("again", CaptureLog(() => TimeDebug.Print("again")).Trim());
         }
 
         // Plays Graphic's part: a quad's mesh (two triangles, half transparent white) through the outline.

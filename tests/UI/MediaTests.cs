@@ -99,7 +99,7 @@ namespace Tests.UI
             Assert.Same(hit, _parent.GetChild(0));
             Assert.True(hit.gameObject.activeInHierarchy);
 
-            string log = Ui.Log(() => Assert.Equal(0u, Ids(Media + "return Media.PlayEffect(999, Parent)")[0]));
+            string log = CaptureLog(() => Assert.Equal(0u, Ids(Media + "return Media.PlayEffect(999, Parent)")[0]));
             Assert.Contains("Effect 999 has no prefab", log);
             Assert.Equal(1, _parent.childCount);
         }

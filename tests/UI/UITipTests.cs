@@ -76,7 +76,7 @@ namespace Tests.UI
         public void WithoutItsObjectATipLogsAnErrorAndDisposeDestroysTheObject()
         {
             var tip = UITip.Instance;
-            string log = Ui.Log(() => tip.ShowOneButtonTip("T", "C", "OK", null));
+            string log = CaptureLog(() => tip.ShowOneButtonTip("T", "C", "OK", null));
             Assert.Contains("You should set UIGameObject first!", log);
             Assert.False(tip.isDone);
 

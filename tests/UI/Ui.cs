@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 
 namespace Tests.UI
 {
@@ -11,23 +10,6 @@ namespace Tests.UI
         {
             yield return inner;
             then();
-        }
-
-        // What the engine's log printed while act ran.
-        public static string Log(Action act)
-        {
-            var saved = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                act();
-            }
-            finally
-            {
-                Console.SetOut(saved);
-            }
-            return log.ToString();
         }
     }
 }

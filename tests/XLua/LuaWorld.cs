@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using AssetBundles;
 using UnityEngine;
 using Xunit;
@@ -30,25 +28,6 @@ namespace Tests.XLua
         protected static void DoLua(string chunk)
         {
             XLuaManager.Instance.GetLuaEnv().DoString(chunk);
-        }
-
-        /// <summary>
-        /// What the engine's log printed while act ran.
-        /// </summary>
-        protected static string CaptureLog(Action act)
-        {
-            var saved = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                act();
-            }
-            finally
-            {
-                Console.SetOut(saved);
-            }
-            return log.ToString();
         }
     }
 }
