@@ -1,10 +1,11 @@
 // Stands in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJavaProxy, as a device that is not there:
-// every call (new object, Call, CallStatic, GetStatic) is recorded in AndroidJavaObject.Calls and answers the
+// every call (Call, CallStatic, GetStatic) is recorded in AndroidJavaObject.Calls and answers the
 // type's default, except an AndroidJavaObject result, which is a new handle named after the field or method so
 // chained calls work. Nothing answers by itself: a test plays the Java side through AndroidJavaProxy.Invoke and
 // AndroidHost.UnitySendMessage (neither AndroidHost nor Calls is a Unity API). Calls is cleared by Host.Reset.
-// Leaves out Get/Set/SetStatic, GetRawObject/GetRawClass, AndroidJNI, proxy equals/hashCode/toString and
-// conversion of proxy return values other than AndroidJavaObject.
+// Leaves out new AndroidJavaObject(class, args), the non-generic CallStatic, Get/Set/SetStatic,
+// GetRawObject/GetRawClass, AndroidJNI, proxy equals/hashCode/toString and conversion of proxy return values other
+// than AndroidJavaObject.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,7 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine
 {
     /// <summary>
-    /// Not a Unity API: one recorded call. Kind is "new", "Call", "CallStatic" or "GetStatic"; Target is the class
+    /// Not a Unity API: one recorded call. Kind is "Call", "CallStatic" or "GetStatic"; Target is the class
     /// name or the handle's name ("com.unity3d.player.UnityPlayer.currentActivity").
     /// </summary>
     public sealed record AndroidJavaCall(string Target, string Kind, string Name, object[] Args)
@@ -34,13 +35,7 @@ namespace UnityEngine
             Host.Resetting += () => Calls.Clear();
         }
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            _name = className;
-            Record("new", "<init>", args);
-        }
-
-        private protected AndroidJavaObject(string name, bool quiet)
+        private protected AndroidJavaObject(string name)
         {
             _name = name;
         }
@@ -52,8 +47,6 @@ namespace UnityEngine
             Record("Call", methodName, args);
             return Answer<ReturnType>(methodName + "()");
         }
-
-        public void CallStatic(string methodName, params object[] args) => Record("CallStatic", methodName, args);
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
@@ -71,8 +64,6 @@ namespace UnityEngine
         {
         }
 
-        public override string ToString() => _name;
-
         private void Record(string kind, string name, object[] args)
         {
             Calls.Add(new AndroidJavaCall(_name, kind, name, (object[])(args ?? new object[0]).Clone()));
@@ -80,13 +71,13 @@ namespace UnityEngine
 
         private T Answer<T>(string member)
         {
-            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(_name + "." + member, true) : default;
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(_name + "." + member) : default;
         }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className, true)
+        public AndroidJavaClass(string className) : base(className)
         {
         }
     }

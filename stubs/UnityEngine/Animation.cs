@@ -1,13 +1,11 @@
 // Stands in for UnityEngine.Animator and AnimationEvent. Nothing plays: the Animator holds the last
-// state and trigger it was given; state names hash with a stable string hash. Leaves out
+// state it was given (SetTrigger keeps nothing); state names hash with a stable string hash. Leaves out
 // parameters, layers, speed and the rest.
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
         public int LastState { get; private set; }
-
-        public int LastTrigger { get; private set; }
 
         public static int StringToHash(string name)
         {
@@ -29,7 +27,6 @@ namespace UnityEngine
 
         public void SetTrigger(int id)
         {
-            LastTrigger = id;
         }
     }
 

@@ -4,7 +4,8 @@
 // every change, so a later Host.Reset on the same folder (a second launch) sees them.
 // streamingAssetsPath is the StreamingAssets folder beside the program (the build copies the game's shipped files
 // there). Leaves out Application.platform, temporaryCachePath, Quit, runInBackground, systemLanguage,
-// events, Screen resolution/orientation/dpi and PlayerPrefs.DeleteAll.
+// events, Screen resolution/orientation/dpi, SystemLanguage values but Chinese, and PlayerPrefs' floats, HasKey,
+// DeleteKey/DeleteAll and public Save.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -14,8 +15,7 @@ namespace UnityEngine
 {
     public enum SystemLanguage
     {
-        Chinese = 6,
-        English = 10
+        Chinese = 6
     }
 
     public static class Application
@@ -58,7 +58,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        // Each value is kept with its kind in front: "i:3", "f:0.5", "s:text".
+        // Each value is kept with its kind in front: "i:3", "s:text".
         private static readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
         private static string PrefsFile => Path.Combine(Application.RunFolder, "PlayerPrefs.json");
@@ -68,11 +68,6 @@ namespace UnityEngine
             return Get(key, 'i', out var s) ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Get(key, 'f', out var s) ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key, 's', out var s) ? s : defaultValue;
@@ -80,19 +75,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
 
-        public static void SetFloat(string key, float value) => Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-
         public static void SetString(string key, string value) => Set(key, "s:" + value);
 
-        public static bool HasKey(string key) => _values.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            _values.Remove(key);
-            Save();
-        }
-
-        public static void Save() => File.WriteAllText(PrefsFile, JsonSerializer.Serialize(_values));
+        private static void Save() => File.WriteAllText(PrefsFile, JsonSerializer.Serialize(_values));
 
         internal static void Load()
         {

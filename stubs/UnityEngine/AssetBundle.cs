@@ -4,8 +4,9 @@
 // AssetBundle.Register (not a Unity API) are seen by the bundle of that name (the last segment of its path); a bundle
 // with registered objects loads even when no file or folder exists. As in Unity: a missing or unreadable bundle
 // logs an error and gives null, a bundle name cannot be open twice, Unload(false) keeps the loaded objects.
-// Leaves out LoadAllAssets, sub-assets, LoadAssetAsync, manifests, dependencies, crc checks and every asset kind
-// but TextAsset from files; Unload(true) destroys only the text assets, never registered objects.
+// Leaves out LoadFromMemory, Contains, GetAllAssetNames, LoadAllAssets, sub-assets, LoadAssetAsync, manifests,
+// dependencies, crc checks, the request's progress and every asset kind but TextAsset from files; Unload(true)
+// destroys only the text assets, never registered objects.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,8 +83,6 @@ namespace UnityEngine
             return new AssetBundleCreateRequest(LoadFromFile(path));
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary) => LoadFromMemory(binary, "");
-
         internal static AssetBundle LoadFromMemory(byte[] binary, string name)
         {
             var bundle = new AssetBundle(name);
@@ -149,22 +148,6 @@ namespace UnityEngine
             return loaded as T;
         }
 
-        public bool Contains(string name)
-        {
-            return _files.ContainsKey(name) || (_registered.TryGetValue(this.name, out var assets) && assets.ContainsKey(name));
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            var names = _files.Keys.Select(n => n.ToLowerInvariant());
-            if (_registered.TryGetValue(name, out var assets))
-            {
-                names = names.Concat(assets.Keys.Select(n => n.ToLowerInvariant()));
-            }
-
-            return names.Distinct().ToArray();
-        }
-
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects)
@@ -193,8 +176,6 @@ namespace UnityEngine
         public AssetBundle assetBundle { get; }
 
         public override bool isDone => Time.frameCount > _frame;
-
-        public override float progress => isDone ? 1f : 0.9f;
     }
 
     public class TextAsset : Object

@@ -1,6 +1,7 @@
 // Stands in for the UnityEngine attributes src/ uses. [RequireComponent] is honoured by AddComponent; the others only
 // mark code, as they do in a player build.
-// Leaves out every other attribute (Header, Range, HideInInspector, DisallowMultipleComponent...).
+// Leaves out PropertyAttribute (Tooltip derives from Attribute; its text is not kept) and every other attribute
+// (Header, Range, HideInInspector, DisallowMultipleComponent...).
 using System;
 
 namespace UnityEngine
@@ -39,18 +40,11 @@ namespace UnityEngine
         }
     }
 
-    public abstract class PropertyAttribute : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : PropertyAttribute
+    public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 }

@@ -1,6 +1,6 @@
-// Stands in for UnityEngine.AudioClip and AudioType: a clip is a holder of its header values (channels, frequency,
-// samples, length in seconds), read from a PCM WAV file's "fmt " and "data" chunks. Nothing is played or decoded.
-// Leaves out GetData/SetData, Create, load state and every format but WAV.
+// Stands in for UnityEngine.AudioClip and AudioType: a clip is a holder of its header values (frequency, samples,
+// length in seconds), read from a PCM WAV file's "fmt " and "data" chunks. Nothing is played or decoded.
+// Leaves out channels, GetData/SetData, Create, load state and every format but WAV.
 using System;
 using System.Text;
 
@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum AudioType
     {
-        UNKNOWN = 0,
         WAV = 20
     }
 
@@ -19,8 +18,6 @@ namespace UnityEngine
         }
 
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public int channels { get; private set; }
 
         public int frequency { get; private set; }
 
@@ -35,7 +32,7 @@ namespace UnityEngine
                 return null;
             }
 
-            int channels = 0, frequency = 0, blockAlign = 0;
+            int frequency = 0, blockAlign = 0;
             for (int at = 12; at + 8 <= b.Length;)
             {
                 string id = Encoding.ASCII.GetString(b, at, 4);
@@ -47,7 +44,6 @@ namespace UnityEngine
 
                 if (id == "fmt " && at + 24 <= b.Length)
                 {
-                    channels = BitConverter.ToUInt16(b, at + 10);
                     frequency = BitConverter.ToInt32(b, at + 12);
                     blockAlign = BitConverter.ToUInt16(b, at + 20);
                 }
@@ -55,7 +51,7 @@ namespace UnityEngine
                 {
                     // A truncated body counts the samples it holds.
                     int bytes = Math.Min(size, b.Length - at - 8);
-                    return new AudioClip { name = name ?? "", channels = channels, frequency = frequency, samples = bytes / blockAlign };
+                    return new AudioClip { name = name ?? "", frequency = frequency, samples = bytes / blockAlign };
                 }
 
                 at += 8 + size + (size & 1);

@@ -2,8 +2,8 @@
 // the view height, aspect is the screen's; WorldToScreenPoint, ScreenToWorldPoint and ScreenPointToRay go through
 // the camera's transform (position and rotation; it looks along its forward). Camera.main is the first enabled
 // camera on a live object tagged "MainCamera".
-// Leaves out perspective projection, viewports and target textures, clipping planes (the ray starts at the near
-// plane, 0.3), depth, culling masks, clear flags and rendering.
+// Leaves out perspective projection (and the orthographic switch), viewports and target textures, clipping planes
+// (the ray starts at the near plane, 0.3), depth, culling masks, clear flags and rendering.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
@@ -18,8 +18,6 @@ namespace UnityEngine
                 return go is null ? null : go.GetComponent<Camera>();
             }
         }
-
-        public bool orthographic { get; set; } = true;
 
         public float orthographicSize { get; set; } = 5f;
 

@@ -4,7 +4,8 @@
 // an unknown name). Shapes follow their transforms (world position, rotation about z, lossy scale) at every use;
 // the simulation and queries are in Physics2D.cs.
 // Leaves out polygon/edge/capsule colliders, edge radius, physics materials, mass, drag, gravity, forces, body
-// types, attachedRigidbody, bounds and every member the game doesn't call.
+// types, attachedRigidbody, bounds, Collision2D.GetContact, RaycastHit2D's transform and bool conversion and every
+// member the game doesn't call.
 using System;
 using System.Collections.Generic;
 
@@ -106,8 +107,6 @@ namespace UnityEngine
         public GameObject gameObject => collider.gameObject;
 
         public ContactPoint2D[] contacts { get; }
-
-        public ContactPoint2D GetContact(int index) => contacts[index];
     }
 
     public struct ContactPoint2D
@@ -129,7 +128,7 @@ namespace UnityEngine
         public Collider2D collider { get; }
     }
 
-    // All zero for a miss: collider null, point and normal (0,0), false as a bool.
+    // All zero for a miss: collider null, point and normal (0,0).
     public struct RaycastHit2D
     {
         public Vector2 point { get; set; }
@@ -142,10 +141,6 @@ namespace UnityEngine
         public Vector2 centroid { get; internal set; }
 
         public Collider2D collider { get; internal set; }
-
-        public Transform transform => collider is not null ? collider.transform : null;
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider is not null;
     }
 
     public struct LayerMask

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Component, Behaviour and MonoBehaviour. Message methods (Awake, OnEnable, Start, Update,
-// FixedUpdate, OnDisable, OnDestroy, OnApplicationPause/Quit, OnLevelWasLoaded) are found by reflection and run by
+// FixedUpdate, OnDisable, OnDestroy, OnApplicationPause, OnLevelWasLoaded) are found by reflection and run by
 // Host; coroutines are in Coroutines.cs.
 // Leaves out tags on components, Invoke/InvokeRepeating, SendMessage, StartCoroutine(string) and
 // StopCoroutine(IEnumerator/string).

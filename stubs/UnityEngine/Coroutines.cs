@@ -1,21 +1,18 @@
-// Stands in for Unity's coroutines and yield instructions: Coroutine, YieldInstruction, WaitForSeconds (scaled game
+// Stands in for Unity's coroutines and yield instructions: Coroutine, WaitForSeconds (scaled game
 // time), WaitForSecondsRealtime, WaitUntil, WaitWhile, CustomYieldInstruction and AsyncOperation.
 // A coroutine runs its first step inside StartCoroutine, then resumes once per frame after Update. A yielded
 // IEnumerator (a CustomYieldInstruction included) runs as a sub-routine at once, and the caller goes on in the same
 // step when it ends. Coroutines stop with StopCoroutine, when their behaviour is destroyed, or when its GameObject
 // stops being active; not when only enabled = false.
-// Leaves out WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation's completed/priority/allowSceneActivation.
+// Leaves out YieldInstruction (no common base), WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation's
+// progress/completed/priority/allowSceneActivation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour _owner;
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
@@ -146,7 +143,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
 
@@ -226,15 +223,9 @@ namespace UnityEngine
         public override bool keepWaiting => _predicate();
     }
 
-    // Stand-ins that run work (web requests...) either override isDone/progress or call Complete on the main thread.
-    public class AsyncOperation : YieldInstruction
+    // Stand-ins that run work (web requests, bundle loads) say when it is done.
+    public abstract class AsyncOperation
     {
-        private bool _isDone;
-
-        public virtual bool isDone => _isDone;
-
-        public virtual float progress => _isDone ? 1f : 0f;
-
-        internal void Complete() => _isDone = true;
+        public abstract bool isDone { get; }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> _starts = new List<MonoBehaviour>();
         private static readonly List<Object> _doomed = new List<Object>();
-        private static readonly List<(Object obj, double due)> _delayed = new List<(Object, double)>();
         private static readonly Dictionary<(Type, string), (MethodInfo method, bool arg)> _messages =
             new Dictionary<(Type, string), (MethodInfo, bool)>();
         internal static readonly List<Coroutine> _coroutines = new List<Coroutine>();
@@ -63,7 +62,6 @@ namespace UnityEngine
             _behaviours.Clear();
             _starts.Clear();
             _doomed.Clear();
-            _delayed.Clear();
             _coroutines.Clear();
             _level = 0;
             Time.Restart();
@@ -92,16 +90,6 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             Coroutine.ResumeAll();
-            _delayed.RemoveAll(d =>
-            {
-                bool due = d.due <= Time._time + 1e-6;
-                if (due)
-                {
-                    _doomed.Add(d.obj);
-                }
-
-                return due;
-            });
             for (int i = 0; i < _doomed.Count; i++)
             {
                 DestroyNow(_doomed[i]);
@@ -162,8 +150,6 @@ namespace UnityEngine
         }
 
         public static void Pause(bool paused) => Notify("OnApplicationPause", paused);
-
-        public static void Quit() => Notify("OnApplicationQuit", null);
 
         internal static void Register(GameObject go) => _objects.Add(go);
 
@@ -267,7 +253,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
             if (!Object.Alive(obj))
             {
@@ -277,10 +263,6 @@ namespace UnityEngine
             if (obj is Transform)
             {
                 Debug.LogError("Destroying the transform component is not allowed.");
-            }
-            else if (t > 0)
-            {
-                _delayed.Add((obj, Time._time + t));
             }
             else
             {

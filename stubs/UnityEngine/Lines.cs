@@ -1,19 +1,13 @@
 // Stands in for UnityEngine.LineRenderer and TrailRenderer as holders (nothing is drawn): a line keeps its
-// positions (two by default, as the game's prefab has), a trail its time.
-// Leaves out widths, colours, world/local space, corner and cap vertices, trail emission and every other member.
-using System;
+// two positions (as the game's prefab has), a trail its time.
+// Leaves out positionCount, widths, colours, world/local space, corner and cap vertices, trail emission and every
+// other member.
 
 namespace UnityEngine
 {
     public sealed class LineRenderer : Renderer
     {
-        private Vector3[] _positions = new Vector3[2];
-
-        public int positionCount
-        {
-            get => _positions.Length;
-            set => Array.Resize(ref _positions, Math.Max(0, value));
-        }
+        private readonly Vector3[] _positions = new Vector3[2];
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
 

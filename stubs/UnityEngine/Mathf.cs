@@ -1,8 +1,9 @@
 // Stands in for UnityEngine.Mathf, Random, AnimationCurve and Keyframe. Random is seeded with a fixed seed by
 // Host.Reset: Range(int, int) excludes the maximum, Range(float, float) and value include it. AnimationCurve
-// evaluates cubic Hermite segments from the keys' tangents and holds the end values outside the keys.
+// evaluates cubic Hermite segments with flat tangents (what Keyframe(time, value) gives) and holds the end values
+// outside the keys.
 // Leaves out the Mathf members the code doesn't call, Random's state/rotation/insideUnit* members, curve wrap modes,
-// weighted tangents, key editing and the Linear/EaseInOut factories.
+// keys with tangents, key editing and the Linear/EaseInOut factories.
 using System;
 
 namespace UnityEngine
@@ -61,45 +62,26 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0, 0)
-        {
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
+        public float time { get; }
 
-        public float value { get; set; }
-
-        public float inTangent { get; set; }
-
-        public float outTangent { get; set; }
+        public float value { get; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] _keys = new Keyframe[0];
+        private readonly Keyframe[] _keys;
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
-        }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])_keys.Clone();
-            set
-            {
-                _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone();
-                Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
-            }
+            _keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
+            Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
         }
 
         public float Evaluate(float time)
@@ -127,16 +109,8 @@ namespace UnityEngine
             }
 
             Keyframe a = _keys[i - 1], b = _keys[i];
-            float dt = b.time - a.time;
-            // An infinite tangent is a step: the value holds until the next key.
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent))
-            {
-                return a.value;
-            }
-
-            float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
-            return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent
-                + (3 * s2 - 2 * s3) * b.value + (s3 - s2) * dt * b.inTangent;
+            float s = (time - a.time) / (b.time - a.time), s2 = s * s, s3 = s2 * s;
+            return (2 * s3 - 3 * s2 + 1) * a.value + (3 * s2 - 2 * s3) * b.value;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stands in for UnityEngine.Physics2D: the step after each FixedUpdate (dynamic bodies move by velocity, sub-stepped
 // so a fast body cannot pass a wall; Enter messages for contacts and triggers) and the queries CircleCast,
-// CircleCastNonAlloc and OverlapCircle. Also the one 3D query: Physics.Raycast against BoxColliders, with Ray,
-// RaycastHit, Collider and BoxCollider.
+// CircleCastNonAlloc and OverlapCircle. Also the one 3D query: Physics.Raycast against BoxColliders (size only, no
+// center), with Ray and RaycastHit (point only).
 // Rules: a dynamic body (non-kinematic Rigidbody2D) that starts touching a non-trigger collider of another body or
 // of no body gets OnCollisionEnter2D on both sides, is pushed out and loses its velocity into the surface; any
 // started overlap involving a trigger where at least one side has a Rigidbody2D (kinematic too) raises
@@ -9,7 +9,8 @@
 // IgnoreLayerCollision (host side) says otherwise. Queries hit triggers; CircleCast skips shapes the circle starts
 // in or touches; CircleCastNonAlloc reports every shape overlapping the start circle at distance 0.
 // Leaves out Stay/Exit messages, restitution, friction, rotation, body-vs-body momentum (only the moving body is
-// pushed), Raycast/Linecast/Overlap*All/BoxCast, contact filters and the 3D simulation.
+// pushed), Raycast/Linecast/Overlap*All/BoxCast, contact filters, un-ignoring layers, the 3D Collider base and the
+// 3D simulation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,18 +44,10 @@ namespace UnityEngine
         }
 
         /// <summary>Host side (the project's layer collision matrix): no contacts or triggers between the layers.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                _ignored[layer1] |= 1 << layer2;
-                _ignored[layer2] |= 1 << layer1;
-            }
-            else
-            {
-                _ignored[layer1] &= ~(1 << layer2);
-                _ignored[layer2] &= ~(1 << layer1);
-            }
+            _ignored[layer1] |= 1 << layer2;
+            _ignored[layer2] |= 1 << layer1;
         }
 
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
@@ -402,28 +395,30 @@ namespace UnityEngine
 
     public static class Physics
     {
-        private static readonly List<Collider> _colliders = new List<Collider>();
+        private static readonly List<BoxCollider> _colliders = new List<BoxCollider>();
 
         public static bool autoSimulation { get; set; } = true;
 
-        // Against enabled BoxColliders on live objects in the mask; a ray starting inside a box doesn't hit it.
+        // Against BoxColliders on live objects in the mask; a ray starting inside a box doesn't hit it.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
+            float nearest = float.PositiveInfinity;
             _colliders.RemoveAll(c => !Object.Alive(c));
-            foreach (var c in _colliders)
+            foreach (var box in _colliders)
             {
-                if (c is BoxCollider box && box.enabled && box.gameObject.Live && (layerMask & (1 << box.gameObject.layer)) != 0
-                    && box.Hit(ray, out float t) && t <= maxDistance && (hitInfo.collider is null || t < hitInfo.distance))
+                if (box.gameObject.Live && (layerMask & (1 << box.gameObject.layer)) != 0
+                    && box.Hit(ray, out float t) && t <= maxDistance && t < nearest)
                 {
-                    hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = box };
+                    nearest = t;
+                    hitInfo = new RaycastHit { point = ray.GetPoint(t) };
                 }
             }
 
-            return hitInfo.collider is not null;
+            return nearest < float.PositiveInfinity;
         }
 
-        internal static void Register(Collider collider) => _colliders.Add(collider);
+        internal static void Register(BoxCollider collider) => _colliders.Add(collider);
     }
 
     public struct Ray
@@ -444,25 +439,14 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-
-        public float distance { get; set; }
-
-        public Collider collider { get; set; }
     }
 
-    public class Collider : Component
+    public sealed class BoxCollider : Component
     {
-        public Collider()
+        public BoxCollider()
         {
             Physics.Register(this);
         }
-
-        public bool enabled { get; set; } = true;
-    }
-
-    public sealed class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
 
         public Vector3 size { get; set; } = Vector3.one;
 
@@ -471,7 +455,7 @@ namespace UnityEngine
         {
             var o = transform.InverseTransformPoint(ray.origin);
             var d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-            float[] os = { o.x - center.x, o.y - center.y, o.z - center.z }, ds = { d.x, d.y, d.z };
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z };
             float[] half = { size.x * 0.5f, size.y * 0.5f, size.z * 0.5f };
             float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
             for (int k = 0; k < 3; k++)

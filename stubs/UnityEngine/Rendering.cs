@@ -1,9 +1,9 @@
 // Stands in for Unity's rendering objects as holders of what was set (nothing is drawn): Renderer (reading
 // `material` makes a per-renderer copy of the shared material once), SpriteRenderer, Material (float and texture
 // scale properties kept by id), Shader (Find always finds: one Shader per name), Sprite, Texture, Texture2D (pixels
-// kept; EncodeToPNG writes a real RGBA PNG), RenderTexture (a pixel holder; active), TextMesh and Font.
-// Leaves out every other member: colours/keywords/passes of materials, sorting, bounds, mip maps, compression,
-// pixel formats other than RGBA32, and texture loading.
+// kept; EncodeToPNG writes a real RGBA PNG), RenderTexture (a pixel holder; active) and TextMesh.
+// Leaves out every other member: setting Renderer.material, GetFloat by id, Sprite.rect, Font, colours/keywords/
+// passes of materials, sorting, bounds, mip maps, compression, pixel formats other than RGBA32, and texture loading.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,11 +39,6 @@ namespace UnityEngine
                 }
 
                 return _material;
-            }
-            set
-            {
-                _material = value;
-                _ownMaterial = true;
             }
         }
     }
@@ -82,9 +77,7 @@ namespace UnityEngine
 
         public void SetFloat(int nameID, float value) => _floats[nameID] = value;
 
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-
-        public float GetFloat(int nameID) => _floats.TryGetValue(nameID, out float value) ? value : 0f;
+        public float GetFloat(string name) => _floats.TryGetValue(Shader.PropertyToID(name), out float value) ? value : 0f;
 
         public void SetTextureScale(int nameID, Vector2 value) => _textureScales[nameID] = value;
     }
@@ -130,11 +123,9 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
 
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture ? texture.name : "" };
+            return new Sprite { texture = texture, name = texture ? texture.name : "" };
         }
     }
 
@@ -282,9 +273,5 @@ namespace UnityEngine
         public string text { get; set; }
 
         public float characterSize { get; set; } = 1f;
-    }
-
-    public sealed class Font : Object
-    {
     }
 }

@@ -1,7 +1,8 @@
 // Stands in for UnityEngine.Time, driven only by Host.Frame: each frame is 1/60 s unscaled and 1/60 * timeScale of
-// game time; realtimeSinceStartup is the unscaled clock, so runs are deterministic. Inside FixedUpdate, time and
+// game time; unscaledTime is the clock of the frames, so runs are deterministic. Inside FixedUpdate, time and
 // deltaTime report the fixed step, as in Unity.
-// Leaves out maximumDeltaTime, smoothDeltaTime, fixedTime, timeSinceLevelLoad and the capture frame rate.
+// Leaves out realtimeSinceStartup, maximumDeltaTime, smoothDeltaTime, fixedTime, timeSinceLevelLoad and the capture
+// frame rate.
 using System;
 
 namespace UnityEngine
@@ -24,8 +25,6 @@ namespace UnityEngine
         public static float unscaledTime => (float)_unscaled;
 
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-
-        public static float realtimeSinceStartup => (float)_unscaled;
 
         public static float timeScale
         {

@@ -1,8 +1,9 @@
 // Stands in for UnityEngine.Transform: parent and children, local and world position, rotation and scale with real
 // TRS math (world = parent's TRS applied to the local TRS, all the way up). Reparenting re-runs activation, so
 // parking under an inactive root disables, and under a host prefab takes the object out of the scene.
-// Leaves out sibling order, Translate, RotateAround, Rotate(eulers), DetachChildren, hasChanged and matrices;
-// lossyScale is the product of the local scales (exact without rotated non-uniform scale).
+// Leaves out sibling order, right, the setters of parent, euler angles, up and forward, Translate, RotateAround,
+// Rotate(eulers), DetachChildren, hasChanged and matrices; lossyScale is the product of the local scales (exact
+// without rotated non-uniform scale).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -20,11 +21,7 @@ namespace UnityEngine
         {
         }
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public int childCount => _children.Count;
 
@@ -46,11 +43,7 @@ namespace UnityEngine
             set => _localScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
+        public Vector3 localEulerAngles => _localRotation.eulerAngles;
 
         public Vector3 position
         {
@@ -64,27 +57,13 @@ namespace UnityEngine
             set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
-        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 up
-        {
-            get => rotation * Vector3.up;
-            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
-        }
-
-        public Vector3 forward
-        {
-            get => rotation * Vector3.forward;
-            set => rotation = Quaternion.LookRotation(value);
-        }
+        public Vector3 forward => rotation * Vector3.forward;
 
         public Transform GetChild(int index) => _children[index];
 

@@ -1,8 +1,8 @@
 // Stands in for UnityEngine.Networking's download handlers: DownloadHandler (data, text), DownloadHandlerBuffer,
 // DownloadHandlerFile (writes the body to its path, creating the folder; no raw data access, as in Unity),
 // DownloadHandlerTexture (a Texture2D sized from the PNG or JPEG header; the pixels are not decoded, the bytes stay
-// in data), DownloadHandlerAssetBundle (AssetBundle.LoadFromMemory of the body, named by the URL's last segment) and
-// DownloadHandlerAudioClip (an AudioClip from a WAV body's header: channels, frequency, samples, length).
+// in data), DownloadHandlerAssetBundle (the body read as a zipped bundle, named by the URL's last segment) and
+// DownloadHandlerAudioClip (an AudioClip from a WAV body's header: frequency, samples, length).
 // The body arrives on the request's background task; the Unity objects are made on first access, on the caller's
 // thread. Leaves out streaming (ReceiveData overrides), progress, crc/hash checks, compressed/streamed audio and
 // every other audio format.
@@ -12,7 +12,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         private byte[] _body;
 
@@ -25,10 +25,6 @@ namespace UnityEngine.Networking
                 var bytes = GetData();
                 return bytes == null ? null : Encoding.UTF8.GetString(bytes);
             }
-        }
-
-        public virtual void Dispose()
-        {
         }
 
         protected virtual byte[] GetData() => _body;

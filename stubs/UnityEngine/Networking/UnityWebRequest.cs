@@ -5,7 +5,8 @@
 // gives a plain message (isNetworkError). Without an upload handler no body is sent; with one its data goes out with
 // its contentType (application/octet-stream when unset, no Content-Type header when empty).
 // Leaves out result, downloadProgress/uploadProgress, redirectLimit, chunked transfer, certificate handlers, Abort,
-// GetResponseHeader(s), Post/Put helpers and every other factory.
+// GetResponseHeader(s), Post/Put helpers, every other factory, the operation's webRequest and Dispose on the
+// handlers.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -92,8 +93,6 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             _cancel.Cancel();
-            uploadHandler?.Dispose();
-            downloadHandler?.Dispose();
         }
 
         private HttpRequestMessage Build()
@@ -187,14 +186,14 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
+        private readonly UnityWebRequest _request;
+
         internal UnityWebRequestAsyncOperation(UnityWebRequest request)
         {
-            webRequest = request;
+            _request = request;
         }
 
-        public UnityWebRequest webRequest { get; }
-
-        public override bool isDone => webRequest.isDone;
+        public override bool isDone => _request.isDone;
     }
 
     public static class UnityWebRequestMultimedia
@@ -205,7 +204,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         private protected UploadHandler(byte[] data)
         {
@@ -216,10 +215,6 @@ namespace UnityEngine.Networking
 
         /// <summary>Null sends application/octet-stream; an empty string sends no Content-Type.</summary>
         public string contentType { get; set; }
-
-        public void Dispose()
-        {
-        }
     }
 
     public sealed class UploadHandlerRaw : UploadHandler

@@ -1,9 +1,9 @@
 // Stands in for UGUI's mesh effect chain as GraphicOutline uses it: UIBehaviour.IsActive, Graphic (an empty base),
-// BaseMeshEffect.ModifyMesh, Shadow's effectColor/effectDistance/useGraphicAlpha and ApplyShadowZeroAlloc, a
+// BaseMeshEffect.ModifyMesh, Shadow's effectColor/effectDistance and ApplyShadowZeroAlloc, a
 // VertexHelper holding a triangle stream, and UIVertex (position and color).
 // Leaves out drawing and mesh rebuilds (nothing calls ModifyMesh by itself; the caller plays Graphic's part),
-// Graphic's members, Shadow's own single-copy ModifyMesh (Shadow is abstract here), indexed vertices, normals,
-// tangents and UVs.
+// Graphic's members, Shadow's own single-copy ModifyMesh (Shadow is abstract here) and useGraphicAlpha (always on),
+// indexed vertices, normals, tangents and UVs.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -39,7 +39,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color _effectColor = new Color(0, 0, 0, 0.5f);
         [SerializeField] private Vector2 _effectDistance = new Vector2(1, -1);
-        [SerializeField] private bool _useGraphicAlpha = true;
 
         public Color effectColor
         {
@@ -53,14 +52,8 @@ namespace UnityEngine.UI
             set => _effectDistance = value;
         }
 
-        public bool useGraphicAlpha
-        {
-            get => _useGraphicAlpha;
-            set => _useGraphicAlpha = value;
-        }
-
         // Appends an unshifted copy of verts[start, end) and turns the block itself into the shadow: moved by (x, y)
-        // and painted color (its alpha scaled by the vertex's own when useGraphicAlpha).
+        // and painted color (its alpha scaled by the vertex's own).
         protected void ApplyShadowZeroAlloc(List<UIVertex> verts, Color32 color, int start, int end, float x, float y)
         {
             for (int i = start; i < end; i++)
@@ -68,10 +61,7 @@ namespace UnityEngine.UI
                 var vt = verts[i];
                 verts.Add(vt);
                 var shadowColor = color;
-                if (_useGraphicAlpha)
-                {
-                    shadowColor.a = (byte)(shadowColor.a * vt.color.a / 255);
-                }
+                shadowColor.a = (byte)(shadowColor.a * vt.color.a / 255);
 
                 vt.position += new Vector3(x, y, 0);
                 vt.color = shadowColor;

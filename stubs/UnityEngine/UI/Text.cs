@@ -1,4 +1,4 @@
-// Stands in for UGUI's Text and Dropdown as holders: Text keeps its text and font; Dropdown keeps
+// Stands in for UGUI's Text and Dropdown as holders: Text keeps its text (no font); Dropdown keeps
 // its value and raises onValueChanged when the value changes. Nothing is drawn or laid out.
 using UnityEngine.Events;
 
@@ -7,8 +7,6 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         public virtual string text { get; set; }
-
-        public Font font { get; set; }
     }
 
     public class Dropdown : MonoBehaviour
@@ -19,7 +17,7 @@ namespace UnityEngine.UI
 
         private int _value;
 
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         public int value
         {
