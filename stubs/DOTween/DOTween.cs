@@ -2,6 +2,7 @@
 // "[DOTween]" object kept across scenes advances the tweens in its Update by game time (Time.deltaTime); each frame
 // the setter gets the eased value, the last frame the end value, and then OnComplete runs. A setter that throws (its
 // target destroyed) kills its tween and the error is logged. A Host.Reset drops every tween.
+// SetEase and OnComplete are Tweener's own methods here, not extension methods over Tween.
 // Leaves out every other tween kind and shortcut (DOMove...), sequences, loops, delays, the other eases, pause, kill,
 // speed, unscaled or fixed update, recycling and every other callback.
 using System;
@@ -20,14 +21,10 @@ namespace DG.Tweening
         InSine
     }
 
-    public abstract class Tween
+    public sealed class Tweener
     {
-        internal Ease _ease = Ease.Linear;
+        private Ease _ease = Ease.Linear;
         internal TweenCallback _onComplete;
-    }
-
-    public sealed class Tweener : Tween
-    {
         private readonly DOSetter<float> _setter;
         private readonly float _from;
         private readonly float _to;
@@ -40,6 +37,18 @@ namespace DG.Tweening
             _from = from;
             _to = to;
             _duration = duration;
+        }
+
+        public Tweener SetEase(Ease ease)
+        {
+            _ease = ease;
+            return this;
+        }
+
+        public Tweener OnComplete(TweenCallback action)
+        {
+            _onComplete = action;
+            return this;
         }
 
         // True once the tween has reached its end.
@@ -105,21 +114,6 @@ namespace DG.Tweening
         internal sealed class Driver : MonoBehaviour
         {
             private void Update() => DOTween.Update(Time.deltaTime);
-        }
-    }
-
-    public static class TweenSettingsExtensions
-    {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t._ease = ease;
-            return t;
-        }
-
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t._onComplete = action;
-            return t;
         }
     }
 }

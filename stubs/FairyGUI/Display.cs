@@ -10,11 +10,10 @@ namespace FairyGUI
 {
     public class DisplayObject
     {
+        private readonly GObject _owner;
         private int _paintingFlags;
 
-        internal DisplayObject(GObject owner) => gOwner = owner;
-
-        public GObject gOwner { get; private set; }
+        internal DisplayObject(GObject owner) => _owner = owner;
 
         /// <summary>
         /// Holds the painting texture between EnterPaintingMode and the last LeavePaintingMode.
@@ -29,8 +28,8 @@ namespace FairyGUI
         {
             if (_paintingFlags == 0)
             {
-                int w = System.Math.Max(1, Mathf.CeilToInt(gOwner.width * GRoot.contentScaleFactor));
-                int h = System.Math.Max(1, Mathf.CeilToInt(gOwner.height * GRoot.contentScaleFactor));
+                int w = System.Math.Max(1, Mathf.CeilToInt(_owner.width * GRoot.contentScaleFactor));
+                int h = System.Math.Max(1, Mathf.CeilToInt(_owner.height * GRoot.contentScaleFactor));
                 paintingGraphics ??= new NGraphics();
                 paintingGraphics.texture = new NTexture(new RenderTexture(w, h, 24));
             }
@@ -64,7 +63,7 @@ namespace FairyGUI
 
         public Texture nativeTexture { get; private set; }
 
-        public Rect uvRect { get; set; }
+        public Rect uvRect { get; private set; }
     }
 
     public static class ShaderConfig

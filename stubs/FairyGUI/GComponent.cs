@@ -1,7 +1,7 @@
 // Stands in for FairyGUI's GComponent (this project's fork: virtual ConstructFromXML, OnEnable/OnDisable,
 // public OnUpdate): children, controllers and transitions built from the component's XML description.
-// Leaves out: scrolling, masks, opaque hit areas, child sorting, batching, bounds, relations, gears and the
-// binary package format.
+// Leaves out: child indexes, Dispose, scrolling, masks, opaque hit areas, child sorting, batching, bounds,
+// relations, gears and the binary package format.
 using System.Collections.Generic;
 using FairyGUI.Utils;
 
@@ -13,23 +13,19 @@ namespace FairyGUI
         private readonly List<Controller> _controllers = new List<Controller>();
         private readonly List<Transition> _transitions = new List<Transition>();
 
-        public int numChildren => _children.Count;
-
-        public GObject AddChild(GObject child) => AddChildAt(child, _children.Count);
-
         /// <summary>
-        /// Adding a child that is already here moves it to the index (the top when it is the count).
+        /// Adding a child that is already here moves it to the top.
         /// </summary>
-        public GObject AddChildAt(GObject child, int index)
+        public GObject AddChild(GObject child)
         {
             if (child.parent == this)
             {
                 _children.Remove(child);
-                _children.Insert(System.Math.Min(index, _children.Count), child);
+                _children.Add(child);
                 return child;
             }
             child.RemoveFromParent();
-            _children.Insert(index, child);
+            _children.Add(child);
             child.parent = this;
             if (onStage)
             {
@@ -38,7 +34,7 @@ namespace FairyGUI
             return child;
         }
 
-        public GObject RemoveChild(GObject child, bool dispose = false)
+        public GObject RemoveChild(GObject child)
         {
             if (child.parent == this)
             {
@@ -50,14 +46,8 @@ namespace FairyGUI
                     child.NotifyStage(false);
                 }
             }
-            if (dispose)
-            {
-                child.Dispose();
-            }
             return child;
         }
-
-        public GObject GetChildAt(int index) => _children[index];
 
         /// <summary>
         /// The first child with this name, or null.
@@ -88,11 +78,8 @@ namespace FairyGUI
             foreach (XML element in xml.GetNode("displayList")?.Elements() ?? new XML[0])
             {
                 GObject child = package.CreateChild(element);
-                if (child != null)
-                {
-                    child.SetupFromXML(element);
-                    AddChild(child);
-                }
+                child.SetupFromXML(element);
+                AddChild(child);
             }
             foreach (XML txml in xml.Elements("transition"))
             {
@@ -114,19 +101,6 @@ namespace FairyGUI
         /// </summary>
         public virtual void OnUpdate()
         {
-        }
-
-        public override void Dispose()
-        {
-            if (!isDisposed)
-            {
-                _transitions.ForEach(t => t.Stop());
-                base.Dispose();
-                foreach (GObject child in _children.ToArray())
-                {
-                    child.Dispose();
-                }
-            }
         }
 
         internal override void NotifyStage(bool added)

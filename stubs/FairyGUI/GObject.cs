@@ -1,7 +1,7 @@
 // Stands in for FairyGUI's GObject: name, id, position, size, visibility, alpha, touchable, parent, the as*
-// casts, text, onClick, displayObject, RemoveFromParent and Dispose.
-// Leaves out: rotation, scale, pivot, relations, gears, drag and drop, tooltips, other events, filters, blend
-// modes, sorting order and every rendering detail.
+// casts, text, onClick, displayObject and RemoveFromParent.
+// Leaves out: Dispose, rotation, scale, pivot, relations, gears, drag and drop, tooltips, other events, filters,
+// blend modes, sorting order and every rendering detail.
 using FairyGUI.Utils;
 using UnityEngine;
 
@@ -22,8 +22,6 @@ namespace FairyGUI
         internal UIPackage package;
 
         public GComponent parent { get; internal set; }
-
-        public bool isDisposed { get; private set; }
 
         public float x { get; set; }
 
@@ -72,7 +70,7 @@ namespace FairyGUI
 
         public DisplayObject displayObject => _displayObject ??= new DisplayObject(this);
 
-        public EventListener onClick => _onClick ??= new EventListener(this, "onClick");
+        public EventListener onClick => _onClick ??= new EventListener();
 
         public GComponent asCom => this as GComponent;
 
@@ -100,16 +98,6 @@ namespace FairyGUI
 
         public void RemoveFromParent() => parent?.RemoveChild(this);
 
-        public virtual void Dispose()
-        {
-            if (!isDisposed)
-            {
-                isDisposed = true;
-                RemoveFromParent();
-                _onClick?.Clear();
-            }
-        }
-
         /// <summary>
         /// Applies the attributes of this object's element in its parent's displayList.
         /// </summary>
@@ -127,8 +115,6 @@ namespace FairyGUI
             {
                 SetSize(size[0], size[1]);
             }
-            visible = xml.GetAttributeBool("visible", true);
-            alpha = xml.GetAttributeFloat("alpha", 1);
             touchable = xml.GetAttributeBool("touchable", true);
         }
 

@@ -1,9 +1,9 @@
 // Stands in for FairyGUI's GRoot, Window and Stage. GRoot is the top of the UI tree (the screen in design units
 // after SetContentScaleFactor); a hidden "Stage" GameObject drives the UI on the host's frame loop: clicks from
 // the mouse state, transitions by real time, then OnUpdate of the visible components.
-// Leaves out: popups, tooltips, modal layers and window frames, window animations, focus, keyboard, multi-touch,
-// drag, touch events other than click, the stage's display tree and cameras. A Host.Reset drops the UI tree,
-// the packages and the playing transitions.
+// Leaves out: ShowWindow/HideWindow, Window.Hide/isShowing, popups, tooltips, modal layers and window frames,
+// window animations, focus, keyboard, multi-touch, drag, touch events other than click, the stage's display tree
+// and cameras. A Host.Reset drops the UI tree, the packages and the playing transitions.
 using System;
 using UnityEngine;
 
@@ -43,23 +43,12 @@ namespace FairyGUI
             SetSize(Screen.width / contentScaleFactor, Screen.height / contentScaleFactor);
         }
 
-        /// <summary>
-        /// Adds the window on top (or brings it there).
-        /// </summary>
-        public void ShowWindow(Window win) => AddChild(win);
-
-        public void HideWindow(Window win) => win.Hide();
-
         // The root if one exists, without making one.
         internal static GRoot current => _inst;
 
         internal static void Drop()
         {
-            if (_inst != null)
-            {
-                _inst.Dispose();
-                _inst = null;
-            }
+            _inst = null;
             contentScaleFactor = 1;
         }
     }
@@ -69,31 +58,23 @@ namespace FairyGUI
         private GComponent _contentPane;
 
         /// <summary>
-        /// The window's content; the window takes its size.
+        /// The window's content, set once; the window takes its size.
         /// </summary>
         public GComponent contentPane
         {
             get => _contentPane;
             set
             {
-                if (_contentPane != null)
-                {
-                    RemoveChild(_contentPane);
-                }
                 _contentPane = value;
-                if (_contentPane != null)
-                {
-                    AddChild(_contentPane);
-                    SetSize(_contentPane.width, _contentPane.height);
-                }
+                AddChild(value);
+                SetSize(value.width, value.height);
             }
         }
 
-        public bool isShowing => parent != null;
-
-        public void Show() => GRoot.inst.ShowWindow(this);
-
-        public void Hide() => RemoveFromParent();
+        /// <summary>
+        /// Adds the window to GRoot on top (or brings it there).
+        /// </summary>
+        public void Show() => GRoot.inst.AddChild(this);
 
         /// <summary>
         /// Sizes the window and its content to GRoot.

@@ -1,8 +1,9 @@
-// Stands in for FairyGUI's Transition: a named timeline of a component that plays on the stage's frame loop
-// by real (unscaled) time and calls its completion callback at the end. XY, Alpha and Visible items move
-// their targets, linearly when tweened.
-// Leaves out: every other item type (scale, rotation, color, sound, shake, nested transitions...), eases,
-// labels, hooks, reverse play, time scale and auto play.
+// Stands in for FairyGUI's Transition: a named timeline of a component that plays once on the stage's frame
+// loop by real (unscaled) time and calls its completion callback at the end. Tweened XY and Alpha items move
+// their child targets (named by id) linearly, in frames of 24 per second.
+// Leaves out: every other item type (visible, scale, rotation, color, sound, shake, nested transitions...),
+// untweened items, frame rates, eases, repeats, delays, Stop, labels, hooks, reverse play, time scale and auto
+// play.
 using System.Collections.Generic;
 using FairyGUI.Utils;
 
@@ -10,6 +11,8 @@ namespace FairyGUI
 {
     public class Transition
     {
+        private const float FrameRate = 24;
+
         private class Item
         {
             public float time, duration;
@@ -21,86 +24,52 @@ namespace FairyGUI
         // Transitions now playing; the stage advances them each frame.
         private static readonly List<Transition> _playing = new List<Transition>();
 
-        private readonly GComponent _owner;
         private readonly List<Item> _items = new List<Item>();
+        private readonly float _totalDuration;
         private float _elapsed;
-        private int _timesLeft;
         private PlayCompleteCallback _onComplete;
+
+        internal Transition(GComponent owner, XML xml)
+        {
+            name = xml.GetAttribute("name", string.Empty);
+            foreach (XML ixml in xml.Elements("item"))
+            {
+                Item item = new Item
+                {
+                    time = ixml.GetAttributeInt("time") / FrameRate,
+                    duration = ixml.GetAttributeInt("duration") / FrameRate,
+                    type = ixml.GetAttribute("type", string.Empty),
+                    target = owner.GetChildById(ixml.GetAttribute("target", string.Empty)),
+                    start = ixml.GetAttributeFloats("startValue"),
+                    end = ixml.GetAttributeFloats("endValue"),
+                };
+                _items.Add(item);
+                _totalDuration = System.Math.Max(_totalDuration, item.time + item.duration);
+            }
+        }
 
         public string name { get; private set; }
 
         public bool playing { get; private set; }
 
         /// <summary>
-        /// The length of one play in seconds.
+        /// Plays from the start (playing again restarts).
         /// </summary>
-        public float totalDuration { get; private set; }
-
-        // Item times and durations are in frames of the transition's frameRate (24 by default). A target is
-        // a child id or name; none means the component itself.
-        internal Transition(GComponent owner, XML xml)
+        public void Play(PlayCompleteCallback onComplete)
         {
-            _owner = owner;
-            name = xml.GetAttribute("name", string.Empty);
-            float frameRate = xml.GetAttributeFloat("frameRate", 24);
-            foreach (XML ixml in xml.Elements("item"))
-            {
-                string target = ixml.GetAttribute("target", string.Empty);
-                bool tween = ixml.GetAttributeBool("tween");
-                Item item = new Item
-                {
-                    time = ixml.GetAttributeInt("time") / frameRate,
-                    duration = tween ? ixml.GetAttributeInt("duration") / frameRate : 0,
-                    type = ixml.GetAttribute("type", string.Empty),
-                    target = target.Length == 0 ? owner : owner.GetChildById(target) ?? owner.GetChild(target),
-                    start = ixml.GetAttributeFloats(tween ? "startValue" : "value"),
-                    end = ixml.GetAttributeFloats(tween ? "endValue" : "value"),
-                };
-                _items.Add(item);
-                totalDuration = System.Math.Max(totalDuration, item.time + item.duration);
-            }
-        }
-
-        public void Play() => Play(1, 0, null);
-
-        public void Play(PlayCompleteCallback onComplete) => Play(1, 0, onComplete);
-
-        /// <summary>
-        /// Plays times times (-1: until stopped) after delay seconds; playing again restarts.
-        /// </summary>
-        public void Play(int times, float delay, PlayCompleteCallback onComplete)
-        {
-            Stop();
             Stage.EnsureEngine();
-            _timesLeft = times;
-            _elapsed = -delay;
+            _elapsed = 0;
             _onComplete = onComplete;
             playing = true;
+            _playing.Remove(this);
             _playing.Add(this);
-        }
-
-        /// <summary>
-        /// Stops at the end state without calling the completion callback.
-        /// </summary>
-        public void Stop()
-        {
-            if (playing)
-            {
-                playing = false;
-                _playing.Remove(this);
-                _onComplete = null;
-                Apply(totalDuration);
-            }
         }
 
         internal static void AdvanceAll(float dt)
         {
             foreach (Transition transition in _playing.ToArray())
             {
-                if (transition.playing)
-                {
-                    transition.Advance(dt);
-                }
+                transition.Advance(dt);
             }
         }
 
@@ -108,28 +77,20 @@ namespace FairyGUI
 
         private void Advance(float dt)
         {
-            if (_owner.isDisposed)
-            {
-                Stop();
-                return;
-            }
             _elapsed += dt;
             // The tolerance absorbs float rounding of the summed frame times.
-            if (_elapsed + 1e-4f < totalDuration)
+            if (_elapsed + 1e-4f < _totalDuration)
             {
-                Apply(_elapsed);
-                return;
-            }
-            if (_timesLeft < 0 || --_timesLeft > 0)
-            {
-                _elapsed -= totalDuration;
                 Apply(_elapsed);
                 return;
             }
             // The end state is applied and the transition is idle before the callback runs, so the
             // callback may play it again.
+            Apply(_totalDuration);
+            playing = false;
+            _playing.Remove(this);
             PlayCompleteCallback onComplete = _onComplete;
-            Stop();
+            _onComplete = null;
             onComplete?.Invoke();
         }
 
@@ -137,7 +98,7 @@ namespace FairyGUI
         {
             foreach (Item item in _items)
             {
-                if (time < item.time || item.target == null || item.start == null || item.end == null)
+                if (time < item.time)
                 {
                     continue;
                 }
@@ -146,16 +107,10 @@ namespace FairyGUI
                 switch (item.type)
                 {
                     case "XY":
-                        if (item.start.Length > 1 && item.end.Length > 1)
-                        {
-                            item.target.SetXY(v0, item.start[1] + (item.end[1] - item.start[1]) * p);
-                        }
+                        item.target.SetXY(v0, item.start[1] + (item.end[1] - item.start[1]) * p);
                         break;
                     case "Alpha":
                         item.target.alpha = v0;
-                        break;
-                    case "Visible":
-                        item.target.visible = item.start[0] != 0;
                         break;
                 }
             }

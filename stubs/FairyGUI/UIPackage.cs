@@ -1,11 +1,12 @@
 // Stands in for FairyGUI's UIPackage and UIObjectFactory. A package is a folder
 // StreamingAssets/UI/<name>/ in the editor's XML format: package.xml lists the resources
 // (<packageDescription><resources><component id name path/>...), and each component is an XML file with
-// <controller>, <displayList> (text, richtext, loader, image, component children) and <transition> elements.
+// <controller>, <displayList> (text, loader, image, component children) and <transition> elements.
 // A component whose URL "ui://Package/Component" has an extension type becomes that type; otherwise its
 // extention attribute picks GButton, GProgressBar or GComponent.
 // Leaves out: the binary .bytes format, asset bundles and Resources loading, atlases, images, sounds, fonts,
-// branches, variants, dependencies (components of other packages), async creation, pools, loader extensions.
+// rich and input text, branches, variants, dependencies (components of other packages), async creation, pools,
+// loader extensions.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,9 +65,9 @@ namespace FairyGUI
             return pkg;
         }
 
-        public static UIPackage GetByName(string packageName) => _packages.Find(p => p.name == packageName);
+        private static UIPackage GetByName(string packageName) => _packages.Find(p => p.name == packageName);
 
-        public static void RemoveAllPackages() => _packages.Clear();
+        internal static void RemoveAllPackages() => _packages.Clear();
 
         /// <summary>
         /// A new object of the component resName of a loaded package; null (with an error logged) when
@@ -75,21 +76,12 @@ namespace FairyGUI
         public static GObject CreateObject(string pkgName, string resName)
         {
             UIPackage pkg = GetByName(pkgName);
-            if (pkg == null)
-            {
-                Debug.LogError("FairyGUI: package not found - " + pkgName);
-            }
-            return pkg?.CreateObject(resName);
-        }
-
-        public GObject CreateObject(string resName)
-        {
-            PackageItem item = _items.Values.FirstOrDefault(i => i.name == resName);
+            PackageItem item = pkg?._items.Values.FirstOrDefault(i => i.name == resName);
             if (item == null)
             {
-                Debug.LogError("FairyGUI: resource not found - " + resName + " in " + name);
+                Debug.LogError("FairyGUI: resource not found - " + pkgName + "/" + resName);
             }
-            return item == null ? null : CreateObject(item);
+            return item == null ? null : pkg.CreateObject(item);
         }
 
         private GObject CreateObject(PackageItem item)
@@ -105,23 +97,17 @@ namespace FairyGUI
         // A child of a displayList element; a component child names its component's id in src.
         internal GObject CreateChild(XML element)
         {
-            if (element.name != "component")
+            switch (element.name)
             {
-                return element.name switch
-                {
-                    "text" => element.GetAttributeBool("input") ? new GTextInput() : new GTextField(),
-                    "richtext" => new GTextField(),
-                    "loader" => new GLoader(),
-                    "image" => new GImage(),
-                    _ => new GObject(),
-                };
+                case "text":
+                    return new GTextField();
+                case "loader":
+                    return new GLoader();
+                case "image":
+                    return new GImage();
+                default:
+                    return CreateObject(_items[element.GetAttribute("src")]);
             }
-            if (!_items.TryGetValue(element.GetAttribute("src", string.Empty), out PackageItem item))
-            {
-                Debug.LogError("FairyGUI: component " + element.GetAttribute("src") + " not found for " + element.GetAttribute("name"));
-                return null;
-            }
-            return CreateObject(item);
         }
     }
 

@@ -1,7 +1,7 @@
-// Stands in for FairyGUI's GTextField, GTextInput, GLoader, GImage, GButton and GProgressBar as object holders.
-// Leaves out: text layout, fonts and UBB, input editing and keyboards, loading and drawing of loader and image
-// content (a loader only keeps its url, an image its material and texture), button modes, selection, sounds and
-// groups, the progress bar's title and bar drawing and its value tweens.
+// Stands in for FairyGUI's GTextField, GLoader, GImage, GButton and GProgressBar as object holders.
+// Leaves out: GTextInput, text layout, fonts and UBB, loading and drawing of loader and image content (a loader
+// keeps nothing, an image its material and texture), button modes, selection, sounds and groups, the progress
+// bar's title and bar drawing and its value tweens.
 using FairyGUI.Utils;
 using UnityEngine;
 
@@ -24,19 +24,8 @@ namespace FairyGUI
         }
     }
 
-    public class GTextInput : GTextField
-    {
-    }
-
     public class GLoader : GObject
     {
-        public string url { get; set; }
-
-        internal override void SetupFromXML(XML xml)
-        {
-            base.SetupFromXML(xml);
-            url = xml.GetAttribute("url");
-        }
     }
 
     public class GImage : GObject
@@ -69,12 +58,6 @@ namespace FairyGUI
             }
         }
 
-        public override string text
-        {
-            get => title;
-            set => title = value;
-        }
-
         internal override void SetupFromXML(XML xml)
         {
             base.SetupFromXML(xml);
@@ -87,7 +70,7 @@ namespace FairyGUI
     }
 
     /// <summary>
-    /// value, min and max as plain numbers (no clamping).
+    /// value, min and max as plain numbers (no clamping); an element's ProgressBar node sets value and max.
     /// </summary>
     public class GProgressBar : GComponent
     {
@@ -103,7 +86,6 @@ namespace FairyGUI
             XML bar = xml.GetNode("ProgressBar");
             if (bar != null)
             {
-                min = bar.GetAttributeFloat("min");
                 max = bar.GetAttributeFloat("max", 100);
                 value = bar.GetAttributeFloat("value", 50);
             }

@@ -1,6 +1,6 @@
 // Stands in for xLua's LuaBase, LuaTable and LuaException. A LuaBase holds a registry reference into
-// its LuaEnv. Leaves out LuaFunction, table iteration (ForEach, Keys), Length, SetMetaTable, Cast
-// and the other LuaTable overloads src/ does not call.
+// its LuaEnv, released when the object is collected. Leaves out Dispose, LuaFunction, table iteration
+// (ForEach, Keys), Length, SetMetaTable, Cast and the other LuaTable overloads src/ does not call.
 using System;
 using KeraLua;
 
@@ -13,11 +13,10 @@ namespace XLua
         }
     }
 
-    public abstract class LuaBase : IDisposable
+    public abstract class LuaBase
     {
         protected int luaReference;
         protected LuaEnv luaEnv;
-        private bool _disposed;
 
         protected LuaBase(int reference, LuaEnv luaenv)
         {
@@ -28,20 +27,7 @@ namespace XLua
         ~LuaBase()
         {
             // Finalizers run on another thread: the reference is released by the env later.
-            if (!_disposed)
-            {
-                luaEnv.ReleaseLater(luaReference);
-            }
-        }
-
-        public void Dispose()
-        {
-            if (!_disposed)
-            {
-                _disposed = true;
-                luaEnv.Unref(luaReference);
-                GC.SuppressFinalize(this);
-            }
+            luaEnv.ReleaseLater(luaReference);
         }
 
         internal void Push(KeraLua.Lua s)
@@ -76,11 +62,6 @@ namespace XLua
         public void Set<TKey, TValue>(TKey key, TValue value)
         {
             luaEnv.CallHelper(LuaEnv.SetKey, typeof(void), this, key, value);
-        }
-
-        public override string ToString()
-        {
-            return "table :" + luaReference;
         }
     }
 }

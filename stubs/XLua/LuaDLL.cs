@@ -30,14 +30,7 @@ namespace XLua.LuaDLL
 
         public static void xlua_pushasciistring(IntPtr L, string str)
         {
-            if (str == null)
-            {
-                S(L).PushNil();
-            }
-            else
-            {
-                S(L).PushString(str);
-            }
+            S(L).PushString(str);
         }
 
         // Protected t[k], t at index and k on top: pops k, pushes the value (or the error) and

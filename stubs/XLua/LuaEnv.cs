@@ -1,7 +1,8 @@
 // Stands in for xLua's LuaEnv, over NLua and KeraLua (a real Lua 5.4): one lua_State per env, shared
 // by NLua's object translation (the CS global), the bridges' LuaDLL calls and this stand-in's
-// conversions. print goes to Debug.Log. Leaves out Tick/FullGc/Memory, hotfix injection, the
-// [CSharpCallLua] registration checks and xLua's refusal to dispose while delegates are alive.
+// conversions. Leaves out DoString's chunk name and env, typeof, print to Debug.Log, Tick/FullGc/Memory,
+// hotfix injection, the [CSharpCallLua] registration checks and xLua's refusal to dispose while
+// delegates are alive.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,11 +21,11 @@ namespace XLua
         internal const string SetKey = "xlua.settable";
 
         // CS: namespaces are plain tables resolved lazily; a name that is a loaded type becomes
-        // NLua's type proxy (static members with '.', calling it constructs; typeof gives its Type; findType names the
+        // NLua's type proxy (static members with '.', calling it constructs; findType names the
         // assembly, which NLua must load first). The searcher runs the custom loaders for
         // require. Returns the error handler and the protected helpers.
         private const string InitChunk = @"
-local findType, findModule, log = ...
+local findType, findModule = ...
 local loadAssembly, importType, loaded = luanet.load_assembly, luanet.import_type, {}
 local function space(prefix)
     return setmetatable({}, { __index = function(t, k)
@@ -39,12 +40,6 @@ local function space(prefix)
     end })
 end
 CS = space(nil)
-typeof = luanet.ctype
-print = function(...)
-    local parts = table.pack(...)
-    for i = 1, parts.n do parts[i] = tostring(parts[i]) end
-    log(table.concat(parts, '\t', 1, parts.n))
-end
 table.insert(package.searchers, 2, function(name)
     local chunk, extra = findModule(name)
     if chunk == false then error(extra, 0) end
@@ -75,7 +70,6 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
         // Lua holds only native pointers to these callbacks: the fields keep them alive.
         private readonly KeraLua.LuaFunction _findType;
         private readonly KeraLua.LuaFunction _findModule;
-        private readonly KeraLua.LuaFunction _log;
 
         public LuaEnv()
         {
@@ -86,15 +80,13 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             translator = new ObjectTranslator(this, _lua);
             _findType = FindType;
             _findModule = FindModule;
-            _log = Log;
             if (State.LoadBuffer(Encoding.UTF8.GetBytes(InitChunk), "xlua_init") != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
             }
             State.PushCFunction(_findType);
             State.PushCFunction(_findModule);
-            State.PushCFunction(_log);
-            if (State.PCall(3, 4, 0) != LuaStatus.OK)
+            if (State.PCall(2, 4, 0) != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
             }
@@ -112,21 +104,12 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
 
         internal KeraLua.Lua State { get; private set; }
 
-        public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null)
+        public object[] DoString(string chunk)
         {
             int errFunc = BeginCall();
-            if (State.LoadBuffer(Encoding.UTF8.GetBytes(chunk), chunkName) != LuaStatus.OK)
+            if (State.LoadBuffer(Encoding.UTF8.GetBytes(chunk), "chunk") != LuaStatus.OK)
             {
                 ThrowExceptionFromError(errFunc - 1);
-            }
-            if (env != null)
-            {
-                // The chunk's first upvalue is its _ENV.
-                env.Push(State);
-                if (State.SetUpValue(-2, 1) == null)
-                {
-                    State.Pop(1);
-                }
             }
             return Call(errFunc, 0, null);
         }
@@ -209,24 +192,16 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             return results.Length == 0 ? null : results[0];
         }
 
-        internal void Unref(int reference)
-        {
-            if (_lua != null)
-            {
-                State.Unref(LuaRegistry.Index, reference);
-            }
-        }
-
         internal void ReleaseLater(int reference)
         {
             _deadRefs.Enqueue(reference);
         }
 
-        internal void ReleaseDeadRefs()
+        private void ReleaseDeadRefs()
         {
             while (_deadRefs.TryDequeue(out int reference))
             {
-                Unref(reference);
+                State.Unref(LuaRegistry.Index, reference);
             }
         }
 
@@ -283,9 +258,7 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
                     {
                         continue;
                     }
-                    // A UTF-8 byte order mark is not Lua.
-                    int skip = bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF ? 3 : 0;
-                    if (s.LoadBuffer(bytes.AsSpan(skip).ToArray(), "@" + path) != LuaStatus.OK)
+                    if (s.LoadBuffer(bytes, "@" + path) != LuaStatus.OK)
                     {
                         s.PushBoolean(false);
                         s.Insert(-2);
@@ -303,19 +276,6 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
                 s.PushString(e.Message);
             }
             return 2;
-        }
-
-        private int Log(IntPtr state)
-        {
-            try
-            {
-                UnityEngine.Debug.Log("LUA: " + KeraLua.Lua.FromIntPtr(state).ToString(1, false));
-            }
-            catch (Exception)
-            {
-                // Logging must never unwind into Lua.
-            }
-            return 0;
         }
     }
 }

@@ -1,11 +1,12 @@
-// Stands in for xLua's ObjectTranslator: the conversions between C# and Lua values of one LuaEnv.
-// Numbers, strings, bools, byte[] (as a Lua string) and LuaBase references are plain Lua values;
-// other objects, enums and types are NLua's userdata. Lua to C#: numbers, strings, bools, enums,
-// arrays, classes/structs filled field by field, interfaces through their generated bridge,
-// delegates (results map to the return value, then to out/ref parameters), LuaTable, object.
-// Leaves out xLua's generated pushers other than PushUnityEngineVector3, List/Dictionary targets,
-// callable tables as delegates and LuaFunction (a function read as object is a
-// Func<object[], object[]>).
+// Stands in for xLua's ObjectTranslator: the conversions between C# and Lua values of one LuaEnv, as
+// far as the code asks for them. int, uint and LuaBase references are pushed as plain Lua values;
+// anything else goes through NLua (nil and strings as Lua values, C# objects as its userdata).
+// Lua to C#: int, uint, float, string, bool, arrays, classes filled field by field, interfaces through
+// their generated bridge, delegates (results map to the return value, then to out/ref parameters),
+// NLua's objects, and any value as object (a table as LuaTable). Other targets get their default.
+// Leaves out xLua's generated pushers other than PushUnityEngineVector3, other number types, enums,
+// nullables, byte[] from Lua strings, number/string coercion, List/Dictionary targets, callable tables
+// as delegates and LuaFunction.
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -27,9 +28,10 @@ namespace XLua
             _lua = lua;
         }
 
+        // The bridges call it with the env's main state.
         public void PushUnityEngineVector3(IntPtr L, Vector3 v)
         {
-            PushObject(KeraLua.Lua.FromIntPtr(L), v);
+            _lua.Push(v);
         }
 
         // Pushes onto the env's main state.
@@ -38,31 +40,14 @@ namespace XLua
             KeraLua.Lua s = _lua.State;
             switch (o)
             {
-                case null:
-                    s.PushNil();
-                    break;
-                case bool b:
-                    s.PushBoolean(b);
-                    break;
-                case string str:
-                    s.PushString(str);
-                    break;
-                case byte[] bytes:
-                    s.PushBuffer(bytes);
-                    break;
                 case LuaBase luaBase:
                     luaBase.Push(s);
                     break;
-                case float _:
-                case double _:
-                case decimal _:
-                    s.PushNumber(Convert.ToDouble(o));
+                case int i:
+                    s.PushInteger(i);
                     break;
-                case ulong u:
-                    s.PushInteger(unchecked((long)u));
-                    break;
-                case IConvertible _ when o.GetType().IsPrimitive:
-                    s.PushInteger(Convert.ToInt64(o));
+                case uint u:
+                    s.PushInteger(u);
                     break;
                 default:
                     _lua.Push(o);
@@ -74,58 +59,37 @@ namespace XLua
         {
             KeraLua.Lua s = _lua.State;
             index = s.AbsIndex(index);
-            Type target = Nullable.GetUnderlyingType(type) ?? type;
-            bool any = target == typeof(object);
+            bool any = type == typeof(object);
             switch (s.Type(index))
             {
                 case LuaType.Nil:
                 case LuaType.None:
                     return Default(type);
                 case LuaType.Boolean:
-                    return any || target == typeof(bool) ? s.ToBoolean(index) : Default(type);
+                    return any || type == typeof(bool) ? s.ToBoolean(index) : Default(type);
                 case LuaType.Number:
                     if (any)
                     {
                         return s.IsInteger(index) ? (object)s.ToInteger(index) : s.ToNumber(index);
                     }
-                    return target == typeof(string) ? s.ToString(index, false) : ToNumber(s, index, target) ?? Default(type);
+                    return ToNumber(s, index, type) ?? Default(type);
                 case LuaType.String:
-                    if (any || target == typeof(string))
-                    {
-                        return s.ToString(index, false);
-                    }
-                    if (target == typeof(byte[]))
-                    {
-                        return s.ToBuffer(index, false);
-                    }
-                    if (target.IsEnum)
-                    {
-                        return Enum.Parse(target, s.ToString(index, false));
-                    }
-                    return (s.IsNumber(index) ? ToNumber(s, index, target) : null) ?? Default(type);
+                    return any || type == typeof(string) ? s.ToString(index, false) : Default(type);
                 case LuaType.Table:
-                    return FromTable(s, index, target) ?? Default(type);
+                    return FromTable(s, index, type);
                 case LuaType.Function:
-                    if (any)
-                    {
-                        return (Func<object[], object[]>)new LuaCall(_env, Ref(s, index), null).Invoke;
-                    }
-                    return typeof(Delegate).IsAssignableFrom(target) ? CreateDelegate(s, index, target) : Default(type);
+                    return typeof(Delegate).IsAssignableFrom(type) ? CreateDelegate(s, index, type) : Default(type);
                 default:
                     // Userdata: NLua's C# object.
                     s.PushCopy(index);
                     object o = _lua.Pop();
-                    if (o == null || target.IsInstanceOfType(o))
-                    {
-                        return o ?? Default(type);
-                    }
-                    return o is IConvertible && target.IsPrimitive ? Convert.ChangeType(o, target) : Default(type);
+                    return type.IsInstanceOfType(o) ? o : Default(type);
             }
         }
 
         private static object Default(Type type)
         {
-            return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+            return type.IsValueType ? Activator.CreateInstance(type) : null;
         }
 
         // C# casts: a float is truncated for integral targets, out-of-range integers wrap.
@@ -133,31 +97,18 @@ namespace XLua
         {
             double d = s.ToNumber(index);
             long l = s.IsInteger(index) ? s.ToInteger(index) : (long)d;
-            if (target.IsEnum)
-            {
-                return Enum.ToObject(target, l);
-            }
             switch (Type.GetTypeCode(target))
             {
-                case TypeCode.SByte: return (sbyte)l;
-                case TypeCode.Byte: return (byte)l;
-                case TypeCode.Int16: return (short)l;
-                case TypeCode.UInt16: return (ushort)l;
-                case TypeCode.Char: return (char)l;
                 case TypeCode.Int32: return (int)l;
                 case TypeCode.UInt32: return (uint)l;
-                case TypeCode.Int64: return l;
-                case TypeCode.UInt64: return (ulong)l;
                 case TypeCode.Single: return (float)d;
-                case TypeCode.Double: return d;
-                case TypeCode.Decimal: return (decimal)d;
                 default: return null;
             }
         }
 
         private object FromTable(KeraLua.Lua s, int index, Type target)
         {
-            if (target == typeof(object) || target == typeof(LuaTable) || target == typeof(LuaBase))
+            if (target == typeof(object))
             {
                 return new LuaTable(Ref(s, index), _env);
             }
@@ -178,12 +129,7 @@ namespace XLua
                 MethodInfo create = BridgeCreator(target);
                 return create.Invoke(null, new object[] { Ref(s, index), _env });
             }
-            if (target.IsAbstract || target == typeof(string) || typeof(Delegate).IsAssignableFrom(target)
-                || (!target.IsValueType && target.GetConstructor(Type.EmptyTypes) == null))
-            {
-                return null;
-            }
-            // A class or struct: each public field from the key of the same name; missing keys
+            // A class: each public field from the key of the same name; missing keys
             // keep the field's default.
             object o = Activator.CreateInstance(target);
             foreach (FieldInfo field in target.GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -273,16 +219,6 @@ namespace XLua
         {
             s.PushCopy(index);
             return s.Ref(LuaRegistry.Index);
-        }
-
-        // NLua pushes onto its main state; a value meant for a coroutine is moved across.
-        private void PushObject(KeraLua.Lua s, object o)
-        {
-            _lua.Push(o);
-            if (s.Handle != _lua.State.Handle)
-            {
-                _lua.State.XMove(s, 1);
-            }
         }
     }
 

@@ -1,6 +1,6 @@
 // Stands in for FairyGUI.Utils.XML, the node of a package's XML description that ConstructFromXML receives.
-// Leaves out: FairyGUI's own parser, XMLList, XMLIterator, attribute editing and writing back (this wraps
-// System.Xml.Linq and only reads).
+// Leaves out: FairyGUI's own parser, parsing from a string, text content, XMLList, XMLIterator, attribute
+// editing and writing back (this wraps System.Xml.Linq and only reads files).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -12,19 +12,12 @@ namespace FairyGUI.Utils
     {
         private readonly XElement _element;
 
-        public XML(string text)
-        {
-            _element = XElement.Parse(text);
-        }
-
-        internal XML(XElement element)
+        private XML(XElement element)
         {
             _element = element;
         }
 
         public string name => _element.Name.LocalName;
-
-        public string text => _element.Value;
 
         internal static XML Load(string path) => new XML(XElement.Load(path));
 
@@ -40,13 +33,12 @@ namespace FairyGUI.Utils
             GetAttribute(attrName) is string v ? v == "true" : defValue;
 
         /// <summary>
-        /// The comma separated values of an attribute such as xy="10,20" ("true" reads 1); null when missing.
+        /// The comma separated values of an attribute such as xy="10,20"; null when missing.
         /// </summary>
         public float[] GetAttributeFloats(string attrName)
         {
             string value = GetAttribute(attrName);
-            return string.IsNullOrEmpty(value) ? null : value.Split(',').Select(s =>
-                float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : s == "true" ? 1 : 0).ToArray();
+            return string.IsNullOrEmpty(value) ? null : value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         }
 
         public XML GetNode(string selector) => _element.Element(selector) is XElement child ? new XML(child) : null;
