@@ -45,11 +45,6 @@ namespace AssetBundles
             }
         }
 
-        public bool IsAssetBundleResident(string bundleName)
-        {
-            return _residents.Contains(bundleName);
-        }
-
         public AssetBundle GetAssetBundle(string bundleName)
         {
             _bundles.TryGetValue(bundleName, out var bundle);
@@ -70,15 +65,14 @@ namespace AssetBundles
             return bundle != null ? bundle.LoadAsset<T>(assetName) : null;
         }
 
+        /// <summary>
+        /// A bundle already loaded gives a loader that does not wait.
+        /// </summary>
         public BaseAssetBundleAsyncLoader LoadAssetBundleAsync(string bundleName)
         {
-            var bundle = GetAssetBundle(bundleName);
-            if (bundle != null)
-            {
-                return new BaseAssetBundleAsyncLoader(this, bundleName, bundle);
-            }
-
-            var request = AssetBundle.LoadFromFileAsync(AssetBundleUtility.GetAssetBundlePath(bundleName));
+            var request = GetAssetBundle(bundleName) != null
+                ? null
+                : AssetBundle.LoadFromFileAsync(AssetBundleUtility.GetAssetBundlePath(bundleName));
             return new BaseAssetBundleAsyncLoader(this, bundleName, request);
         }
 

@@ -9,7 +9,7 @@ namespace AssetBundles
     /// </summary>
     public static class AssetBundleUtility
     {
-        public const string AssetBundlesFolder = "AssetBundles";
+        private const string AssetBundlesFolder = "AssetBundles";
 
         /// <summary>
         /// Null gives the persistent data folder itself.

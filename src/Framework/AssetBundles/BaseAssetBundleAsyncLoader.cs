@@ -3,23 +3,14 @@ using UnityEngine;
 namespace AssetBundles
 {
     /// <summary>
-    /// Waits while its bundle loads; disposing it lets the manager unload a bundle that is not
-    /// resident.
+    /// Waits while its bundle loads (no request: the bundle was already loaded); disposing it lets
+    /// the manager unload a bundle that is not resident.
     /// </summary>
     public class BaseAssetBundleAsyncLoader : CustomYieldInstruction
     {
         private readonly AssetBundleManager _manager;
         private readonly string _bundleName;
         private AssetBundleCreateRequest _request;
-
-        public AssetBundle assetBundle { get; private set; }
-
-        internal BaseAssetBundleAsyncLoader(AssetBundleManager manager, string bundleName, AssetBundle bundle)
-        {
-            _manager = manager;
-            _bundleName = bundleName;
-            assetBundle = bundle;
-        }
 
         internal BaseAssetBundleAsyncLoader(AssetBundleManager manager, string bundleName, AssetBundleCreateRequest request)
         {
@@ -41,9 +32,8 @@ namespace AssetBundles
                     return true;
                 }
 
-                assetBundle = _request.assetBundle;
+                _manager.OnLoaded(_bundleName, _request.assetBundle);
                 _request = null;
-                _manager.OnLoaded(_bundleName, assetBundle);
                 return false;
             }
         }

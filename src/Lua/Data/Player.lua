@@ -12,9 +12,7 @@ return {
         { id = 2, path = 'Sword01', damage = 12 },
         { id = 3, path = 'Sword02', damage = 15 },
     },
-    -- The hero models a player can wear; the swords a player unlocks later, in order (a Lua screen moves one to
-    -- swords and raises unlockSwords).
-    heroModels = { 'Hero01', 'Hero02' },
+    -- The swords a player unlocks later, in order (a Lua screen moves one to swords and raises unlockSwords).
     lockedSwords = {
         { id = 4, path = 'Sword02', damage = 20 },
         { id = 5, path = 'Sword01', damage = 25 },

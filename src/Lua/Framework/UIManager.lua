@@ -1,6 +1,5 @@
 -- Keeps the windows that are open, by name and layer.
 WindowLayer = ConstClass('WindowLayer', {
-    Normal = 1,
     Top = 2,
 })
 
@@ -9,8 +8,4 @@ UIManager = { opened = {} }
 function UIManager:OpenWindow(name, data, layer)
     Log('OpenWindow', name, layer)
     self.opened[name] = { data = data, layer = layer }
-end
-
-function UIManager:CloseWindow(name)
-    self.opened[name] = nil
 end

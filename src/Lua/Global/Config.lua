@@ -1,4 +1,2 @@
--- Client-side switches of the Lua layer.
-return {
-    Debug = true,
-}
+-- Client-side switches of the Lua layer (the Config global); nothing in this project reads one.
+return {}

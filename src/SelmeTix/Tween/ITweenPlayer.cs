@@ -9,14 +9,9 @@ namespace SelmeTix.Tween
         ITweenPlayer Then(ITweenPlayer next);
         ITweenPlayer Then(Action done);
 
-        ITweenPlayer Play(float fps, bool loop, bool inverse, float duration);
         ITweenPlayer Play(float fps, bool loop, float duration);
-        ITweenPlayer Play(bool loop, bool inverse, float duration);
         ITweenPlayer Play(bool loop, bool inverse);
         ITweenPlayer Play(bool loop, float duration);
-        ITweenPlayer Play(float fps, bool loop);
-        ITweenPlayer Play(float fps);
-        ITweenPlayer Play(bool loop);
         ITweenPlayer Play();
 
         void Complete();

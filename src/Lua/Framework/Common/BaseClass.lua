@@ -1,21 +1,12 @@
--- BaseClass(super): a class table whose New() builds an instance and runs __init up the chain.
-function BaseClass(super)
-    local class = { super = super }
+-- BaseClass(): a class table whose New() builds an instance and runs its __init.
+function BaseClass()
+    local class = {}
     class.__index = class
-    if super then
-        setmetatable(class, { __index = super })
-    end
     class.New = function(...)
         local obj = setmetatable({}, class)
-        local function init(c, ...)
-            if c.super then
-                init(c.super, ...)
-            end
-            if rawget(c, '__init') then
-                c.__init(obj, ...)
-            end
+        if class.__init then
+            class.__init(obj, ...)
         end
-        init(class, ...)
         return obj
     end
     return class
