@@ -27,6 +27,10 @@ namespace Tests.Battle
             Assert.Null(GameObject.Find("Recycle").GetComponent<SceneAdapt>());
             Near(new Vector3(0, -4.9f, 0), BattleSystem.Immortal.transform.position);
             Near(new Vector3(-3.575f, 6.4f, 0), GameObject.Find("TopWall").transform.position);
+
+            // Preheated monsters and props wait parked in their pools, out of the field.
+            Host.Frames(60);
+            Assert.Null(Object.FindObjectOfType<Unit>());
         }
 
         [Fact]

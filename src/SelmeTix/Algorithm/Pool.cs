@@ -44,7 +44,8 @@ namespace SelmeTix.Algorithm
         {
             for (int i = 0; i < count && _idle.Count < _maxSize; i++)
             {
-                _idle.Push(CreateInstance());
+                // Through Recycle, so a preheated instance is parked as a recycled one is.
+                Recycle(CreateInstance());
             }
         }
 
