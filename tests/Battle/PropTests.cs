@@ -50,9 +50,6 @@ namespace Tests.Battle
         [Fact]
         public void SwordPropsTurnSplitTakeBackReinforceOrAddASword()
         {
-            // The player fields the basic sword (id 0), the one the factory hands out for slots past the fielded
-            // swords.
-            RunLua("require('Data.Player').swords[1].id = 0");
             Start();
             RunUntil(() => Swords.All(s => s.Emitted));
             var swords = Swords.ToArray();
@@ -68,11 +65,12 @@ namespace Tests.Battle
 
             Hit(Prop(3007, -3, 3), swords[0]);
             Assert.Equal(new[] { 26, 28, 32 }, swords.Select(s => s.Damage));
-            // The added sword leaves from the hitting one along its path, with the last sword's buffs.
+            // The added sword, the player's basic one (10 damage), leaves from the hitting one along its path, with the
+            // last sword's buffs.
             Hit(Prop(3006, -5, 1), swords[1]);
             Assert.Equal(4, Swords.Count);
             Assert.True(Swords[3].Emitted);
-            Assert.Equal(26, Swords[3].Damage);
+            Assert.Equal(13, Swords[3].Damage);
             Assert.Equal(new[] { "OnSplitSword", "OnAddSword" },
                 AllCalls().Where(c => c.StartsWith("On") && c.EndsWith("Sword")));
             RunUntil(() => Calls("OnEmitStart").Length == 2);

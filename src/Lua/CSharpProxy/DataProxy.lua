@@ -42,7 +42,7 @@ end
 
 -- basic model, (unused), basic sword damage
 function DataProxy.GetPhaseInfo()
-    return Player.heroModel, 0, Player.swordDamage
+    return Player.basicSword, 0, Player.swordDamage
 end
 
 -- sword id, prefab path, damage of the index-th battle sword (1-based)

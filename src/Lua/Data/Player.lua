@@ -2,6 +2,8 @@
 return {
     stage = 1,
     heroModel = 'Hero01',
+    -- The basic sword's prefab (id 0): the sword of a slot past the fielded swords.
+    basicSword = 'Sword01',
     swordDamage = 10,
     realmDamage = 5,
     unlockSwords = 3,

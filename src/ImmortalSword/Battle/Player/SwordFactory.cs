@@ -97,15 +97,16 @@ namespace ImmortalSword.Battle.Player
                 // cached ids on reload.
                 cache.Damage = damage + basicSwordDamage;
             }
-            // With nothing unlocked, slot 0 falls back to the basic model under id 0.
+            // The basic model stands under id 0, the id of every slot past the battle swords (where an
+            // added sword goes); with nothing unlocked, slot 0 falls back to it.
+            if (!_cacheMap.TryGetValue(0, out SwordCache basic))
+            {
+                yield return Loader.LoadSword(basicModel, result);
+                basic = new SwordCache(new PrefabPool<Sword>(_trans, result.Value, PoolMaxSize), basicSwordDamage);
+                _cacheMap.Add(0, basic);
+            }
             if (_unlockCount == 0)
             {
-                if (!_cacheMap.TryGetValue(0, out SwordCache cache))
-                {
-                    yield return Loader.LoadSword(basicModel, result);
-                    cache = new SwordCache(new PrefabPool<Sword>(_trans, result.Value, PoolMaxSize), basicSwordDamage);
-                    _cacheMap.Add(0, cache);
-                }
                 _slots[0] = 0;
             }
         }
