@@ -127,6 +127,31 @@ namespace Tests.Battle
             Assert.Single(Calls("OnEmitStart"));
             Assert.All(lines, l => Assert.False(l.enabled));
             RunUntil(() => Swords.Any(s => s.Emitted), 10);
+
+            // The hero's own launch, pending since the round began, does not follow: one launch a round.
+            var log = CaptureLog(() => Host.Frames(90));
+            Assert.DoesNotContain("Exception", log);
+            Assert.Single(Calls("OnEmitStart"));
+        }
+
+        [Fact]
+        public void OnceTheHeroHasLaunchedByItselfADragOnTheArmedControllerAimsNothing()
+        {
+            StartToPlayerRound();
+            BattleSystem.OnRuneCompleted();
+            RunUntil(() => Calls("OnEmitStart").Length == 1, 120);
+            var line = BattleSystem.Controller.GetComponentsInChildren<LineRenderer>()[1];
+
+            var log = CaptureLog(() =>
+            {
+                InputFeed.Touch(new Vector2(160, 640), true);
+                Host.Frames(3);
+                InputFeed.Touch(new Vector2(160, 640), false);
+                Host.Frames(3);
+            });
+            Assert.DoesNotContain("Exception", log);
+            Assert.False(line.enabled);
+            Assert.Single(Calls("OnEmitStart"));
         }
 
         [Fact]

@@ -692,9 +692,14 @@ namespace ImmortalSword.Battle.Player
                 yield return new WaitWhile(() => _swordAmount == 0);
             }
 
+            // The hero launches by itself: a controller armed after a rune no longer aims this round.
+            if (!BattleSystem.Controller.InSelecting)
+            {
+                BattleSystem.Controller.Disable();
+            }
+
             BattleSystem.EmitStart();
             StartEmit();
-            _readyAnimAndEmitRoutine = null;
         }
 
         public void StartEmit()
@@ -703,6 +708,13 @@ namespace ImmortalSword.Battle.Player
             if (!_emitEnable)
             {
                 throw new Exception("Cannot emit now");
+            }
+
+            // Whichever launches first, the controller or the ready routine, the other does not.
+            if (_readyAnimAndEmitRoutine != null)
+            {
+                StopCoroutine(_readyAnimAndEmitRoutine);
+                _readyAnimAndEmitRoutine = null;
             }
 
             _swordEmitting = true;
