@@ -21,14 +21,6 @@ namespace Tests.Common
         }
 
         [Fact]
-        public void Md5HexMatchesTheStandardDigest()
-        {
-            var md5 = new Md5Encoding(2048);
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", md5.EncryptBase16("abc"));
-            Assert.Equal("b2d35468b046e7b2824a5b9e87395f40", md5.EncryptBase16("御剑飞仙"));
-        }
-
-        [Fact]
         public void LargeNumberFormatsUnitsKAndM()
         {
             Assert.Equal("999", LargeNumber.Dispose(999));

@@ -12,9 +12,9 @@ namespace Tests.Launch
     public class LuaUtilsTests : World
     {
         [Fact]
-        public void Md5Encrypt16GivesTheHexDigest()
+        public void Md5Encrypt16GivesTheHexDigestOfTheUtf8Bytes()
         {
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", LuaUtils.Md5Encrypt16("abc"));
+            Assert.Equal("089b4943ea034acfa445d050c7913e55", LuaUtils.Md5Encrypt16("中文测试"));
         }
 
         [Fact]

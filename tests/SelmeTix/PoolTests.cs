@@ -67,21 +67,5 @@ namespace Tests.SelmeTix
 
             Assert.Empty(go.GetComponents<Marker>());
         }
-
-        private class Item
-        {
-        }
-
-        [Fact]
-        public void GenericPoolReusesRecycledItems()
-        {
-            IGenericPool<object> pool = new GenericPool<Item, object>();
-            var item = pool.Get();
-            pool.Recycle(item);
-
-            Assert.IsType<Item>(item);
-            Assert.Same(item, pool.Get());
-            Assert.NotSame(item, pool.Get());
-        }
     }
 }

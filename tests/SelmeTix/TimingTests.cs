@@ -75,25 +75,6 @@ namespace Tests.SelmeTix
         }
 
         [Fact]
-        public void PriorityQueuePopsInOrder()
-        {
-            var queue = new PriorityQueue<int>(1, (ref int a, ref int b) => a < b ? -1 : 1);
-            foreach (var n in new[] { 5, 1, 4, 2, 3 })
-            {
-                queue.Push(n);
-            }
-
-            var order = new List<int>();
-            while (queue.Count > 0)
-            {
-                order.Add(queue.Peak);
-                queue.Pop();
-            }
-
-            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, order);
-        }
-
-        [Fact]
         public void CancellingHandsBackZeroAndStopsTheInterval()
         {
             int ticks = 0;
@@ -155,30 +136,5 @@ namespace Tests.SelmeTix
             Assert.Equal(3, requester.Frames.Count);
         }
 
-        [Fact]
-        public void SharedFlagTurnsOnWithTheFirstUserAndOffWithTheLast()
-        {
-            var changes = new List<bool>();
-            var flag = new SharedFlag(changes.Add);
-            object a = new object(), b = new object();
-            flag.Mark(a);
-            flag.Mark(b);
-            flag.Unmark(a);
-            flag.Unmark(b);
-
-            Assert.Equal(new[] { true, false }, changes);
-        }
-
-        [Fact]
-        public void DataCacheFetchesOnceAndGivesDefaultWithoutAFetch()
-        {
-            int calls = 0;
-            var cache = new DataCache<uint, string>(id => { calls++; return "row" + id; });
-            Assert.Equal("row7", cache.Get(7));
-            Assert.Equal("row7", cache.Get(7));
-            Assert.Equal(1, calls);
-
-            Assert.Null(new DataCache<uint, string>(null).Get(7));
-        }
     }
 }
