@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public static string version => "1.0.0";
 
-        public static string identifier => "com.selmetix.immortalsword";
+        public static string identifier => "com.example.game";
 
         public static bool isEditor => false;
 
