@@ -172,6 +172,16 @@ namespace Example
             {
                 Register("Effect/" + name, Host.NewPrefab(name));
             }
+
+            // Missing audio: every sound and music of the sound table is a blank placeholder clip.
+            foreach (var path in new[] { "Sound/victory", "Sound/defeat", "Sound/sword_hit", "Sound/sword_defense_hit",
+                "Sound/sword_weakness_hit", "Sound/death", "Sound/devour", "Sound/lightning_hit", "Sound/fire_trigger",
+                "Sound/tornado_trigger", "Sound/recycle_sword", "Sound/recycle_swords", "Sound/sword_emit", "Sound/mirror_hit",
+                "Sound/chain_hit", "Sound/fatal_hit", "Sound/frozen", "Sound/fast_move", "Sound/recovery", "Sound/advance",
+                "Music/battle" })
+            {
+                Register(path, AudioClip.Create(path.Substring(path.IndexOf('/') + 1), 44100, 1, 44100, false));
+            }
         }
 
         // A boss keeps one unturned square border, along which its weak point moves; the others get random turned ones.

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.UI
 {
-    // LuaMedia, UIEffectLayer and UITweenEffect as Lua calls them, over the "battle" bundle's effect prefabs.
+    // LuaMedia, UIEffectLayer and UITweenEffect as Lua calls them, over the "battle" bundle's effect prefabs and clips.
     public class MediaTests : LuaWorld
     {
         private const string Media = "local Media = CS.ImmortalSword.LuaApi.LuaMedia ";
@@ -27,37 +27,44 @@ namespace Tests.UI
 
         public override void Dispose()
         {
-            // Audio's settings are statics: the next world starts from the defaults.
-            Audio.MusicVolume = Audio.SoundVolume = Audio.VoiceVolume = 1;
+            // Audio's settings are statics (the music volume is its source's, which goes with the world).
+            Audio.SoundVolume = Audio.VoiceVolume = 1;
             Audio.MusicOn = Audio.SoundOn = true;
-            Audio.StopMusic();
             base.Dispose();
         }
 
         [Fact]
-        public void LuaSetsTheVolumesAndSwitchesPlaysSoundsAndVoicesAndPausesTheMusic()
+        public void LuaSetsTheVolumesAndSwitchesThatTheMusicAndTheSoundsPlayAt()
         {
+            // The host's part: blank clips under the sound table's paths.
+            var clips = new[] { "Music/battle", "Sound/sword_hit", "Sound/recovery" }.Select(p => AudioClip.Create(p, 1, 1, 44100, false)).ToArray();
+            foreach (var clip in clips)
+            {
+                AssetBundle.Register("battle", clip.name, clip);
+            }
+
+            // The battle's start plays its music (id 100002) after Lua has set the volumes.
+            DoLua(Media + "Media.SetMusicVolume(0.25) Media.SetSoundVolume(0.5) Media.SetVoiceVolume(0.75)");
             Audio.PlayMusic(100002);
-            DoLua(Media + @"Media.SetMusicVolume(0.25) Media.SetSoundVolume(0.5) Media.SetVoiceVolume(0.75)
-                Media.SetMusicOn(false) Media.SetSoundOn(true)
-                Media.PlaySound(62) Media.PlayVoice(80) Media.PauseMusic()");
-            Assert.Equal((0.25f, 0.5f, 0.75f, false, true), (Audio.MusicVolume, Audio.SoundVolume, Audio.VoiceVolume, Audio.MusicOn, Audio.SoundOn));
-            Assert.Equal(("Sound/sword_hit", "Sound/recovery"), (Audio.LastSound, Audio.LastVoice));
-            Assert.Equal(("Music/battle", true), (Audio.Music, Audio.MusicPaused));
+            var music = GameObject.Find("Music").GetComponent<AudioSource>();
+            Assert.Equal((clips[0], true, true, 0.25f), (music.clip, music.loop, music.isPlaying, music.volume));
+            DoLua(Media + "Media.SetMusicVolume(0.5) Media.PlaySound(62)");
+            var sound = GameObject.Find("Sound").GetComponent<AudioSource>();
+            Assert.Equal((0.5f, (clips[1], 0.5f)), (music.volume, sound.lastOneShot));
+            // An id with no row plays nothing; sounds and voices are dropped while sounds are off.
+            DoLua(Media + "Media.PlayVoice(80) Media.PlaySound(999) Media.SetSoundOn(false) Media.PlaySound(62) Media.PlayVoice(62)");
+            Assert.Equal((clips[2], 0.75f), sound.lastOneShot);
 
-            DoLua(Media + "Media.ResumeMusic()");
-            Assert.False(Audio.MusicPaused);
-        }
-
-        [Fact]
-        public void SoundsAndVoicesAreDroppedWhileSoundIsOffAndPauseNeedsMusic()
-        {
-            DoLua(Media + "Media.SetSoundOn(true) Media.PlaySound(62) Media.PlayVoice(80) Media.SetSoundOn(false) Media.PlaySound(65) Media.PlayVoice(81)");
-            Assert.Equal(("Sound/sword_hit", "Sound/recovery"), (Audio.LastSound, Audio.LastVoice));
-
-            Audio.StopMusic();
             DoLua(Media + "Media.PauseMusic()");
-            Assert.False(Audio.MusicPaused);
+            Assert.False(music.isPlaying);
+            DoLua(Media + "Media.ResumeMusic()");
+            Assert.True(music.isPlaying);
+            DoLua(Media + "Media.SetMusicOn(false) Media.ResumeMusic()");
+            Assert.False(music.isPlaying);
+            Audio.PlayMusic(100002);
+            Assert.False(music.isPlaying);
+            DoLua(Media + "Media.SetMusicOn(true)");
+            Assert.True(music.isPlaying);
         }
 
         [Fact]

@@ -13,8 +13,8 @@ namespace ImmortalSword.Asset
     /// Loads the battle's assets from the "battle" bundle. Each call resets the result it is given
     /// (or makes one) and completes it with the asset, or null when the asset is missing, on the
     /// next frame as a bundle load would: the callers' coroutines rely on it (MonsterFactory's
-    /// loading must not end inside its Awake). Effects alone complete at once, for Effect plays
-    /// them in the same call.
+    /// loading must not end inside its Awake). Effects and audio clips complete at once, for
+    /// Effect and Audio play them in the same call.
     /// </summary>
     public static class Loader
     {
@@ -68,6 +68,12 @@ namespace ImmortalSword.Asset
 
         // The asset name is the effect's path in the Lua effect table.
         public static YieldResult<GameObject> LoadEffect(string path, YieldResult<GameObject> result)
+        {
+            return Load(path, result, true);
+        }
+
+        // The asset name is the sound's path in the Lua sound table.
+        public static YieldResult<AudioClip> LoadAudioClip(string path, YieldResult<AudioClip> result)
         {
             return Load(path, result, true);
         }

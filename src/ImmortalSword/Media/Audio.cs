@@ -1,46 +1,71 @@
+using ImmortalSword.Asset;
 using ImmortalSword.Data;
+using UnityEngine;
 
 namespace ImmortalSword.Media
 {
     /// <summary>
-    /// Music, sounds and voices by id, resolved to asset paths through Repository.Sound. No sound
-    /// device is driven: this holds what is playing and the player's settings.
+    /// Music, sounds and voices by id, their clips loaded from the asset paths in Repository.Sound. The music
+    /// loops on its own source, silent while music is off; sounds and voices are one-shots on a second
+    /// source. An id with no row or clip plays nothing.
     /// </summary>
     public static class Audio
     {
-        public static float MusicVolume { get; set; } = 1f;
+        private static AudioSource _music;
+        private static AudioSource _sound;
+        private static bool _musicOn = true;
+
+        public static float MusicVolume
+        {
+            get => MusicSource.volume;
+            set => MusicSource.volume = value;
+        }
+
         public static float SoundVolume { get; set; } = 1f;
         public static float VoiceVolume { get; set; } = 1f;
-        public static bool MusicOn { get; set; } = true;
         public static bool SoundOn { get; set; } = true;
 
-        // Path of the current music, null when none.
-        public static string Music { get; private set; }
-        public static bool MusicPaused { get; private set; }
-        // Paths of the last sound and voice that were played.
-        public static string LastSound { get; private set; }
-        public static string LastVoice { get; private set; }
+        /// <summary>
+        /// Off stops the music; back on, the current music starts again.
+        /// </summary>
+        public static bool MusicOn
+        {
+            get => _musicOn;
+            set
+            {
+                if (_musicOn != value)
+                {
+                    _musicOn = value;
+                    Restart();
+                }
+            }
+        }
+
+        // Made on first use and kept across scenes. The sounds have their own source, so that pausing or
+        // stopping the music leaves them.
+        private static AudioSource MusicSource => _music ? _music : (_music = NewSource("Music", true));
+        private static AudioSource SoundSource => _sound ? _sound : (_sound = NewSource("Sound", false));
 
         public static void PlayMusic(uint id)
         {
-            Music = Repository.Sound.Get(id);
-            MusicPaused = false;
+            MusicSource.clip = LoadClip(id);
+            Restart();
         }
 
         public static void StopMusic()
         {
-            Music = null;
-            MusicPaused = false;
+            MusicSource.Stop();
+            MusicSource.clip = null;
         }
 
         public static void PauseMusic()
         {
-            MusicPaused = Music != null;
+            MusicSource.Pause();
         }
 
         public static void ResumeMusic()
         {
-            MusicPaused = false;
+            MusicSource.UnPause();
         }
 
         /// <summary>
@@ -48,10 +73,7 @@ namespace ImmortalSword.Media
         /// </summary>
         public static void PlaySound(uint id, SoundLayer layer = SoundLayer.Default)
         {
-            if (SoundOn)
-            {
-                LastSound = Repository.Sound.Get(id);
-            }
+            PlayOneShot(id, SoundVolume);
         }
 
         /// <summary>
@@ -59,10 +81,44 @@ namespace ImmortalSword.Media
         /// </summary>
         public static void PlayVoice(uint id)
         {
-            if (SoundOn)
+            PlayOneShot(id, VoiceVolume);
+        }
+
+        private static void PlayOneShot(uint id, float volume)
+        {
+            var clip = SoundOn ? LoadClip(id) : null;
+            if (clip != null)
             {
-                LastVoice = Repository.Sound.Get(id);
+                SoundSource.PlayOneShot(clip, volume);
             }
+        }
+
+        // Plays the current music from its start, or stops it while music is off.
+        private static void Restart()
+        {
+            if (_musicOn)
+            {
+                MusicSource.Play();
+            }
+            else
+            {
+                MusicSource.Stop();
+            }
+        }
+
+        private static AudioClip LoadClip(uint id)
+        {
+            var path = Repository.Sound.Get(id);
+            return string.IsNullOrEmpty(path) ? null : Loader.LoadAudioClip(path, null).Value;
+        }
+
+        private static AudioSource NewSource(string name, bool loop)
+        {
+            var go = new GameObject(name);
+            Object.DontDestroyOnLoad(go);
+            var source = go.AddComponent<AudioSource>();
+            source.loop = loop;
+            return source;
         }
     }
 }
