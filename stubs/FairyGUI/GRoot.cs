@@ -1,9 +1,10 @@
 // Stands in for FairyGUI's GRoot, Window and Stage. GRoot is the top of the UI tree (the screen in design units
 // after SetContentScaleFactor); a hidden "Stage" GameObject drives the UI on the host's frame loop: clicks from
-// the mouse state, transitions by real time, then OnUpdate of the visible components.
+// the mouse state, transitions by real time, then OnUpdate of the visible components. The stage also makes the
+// kept "Stage Camera": orthographic over the screen at 100 pixels a unit, from z -10.
 // Leaves out: ShowWindow/HideWindow, Window.Hide/isShowing, popups, tooltips, modal layers and window frames,
 // window animations, focus, keyboard, multi-touch, drag, touch events other than click, the stage's display tree
-// and cameras. A Host.Reset drops the UI tree, the packages and the playing transitions.
+// and the camera's other settings. A Host.Reset drops the UI tree, the packages and the playing transitions.
 using System;
 using UnityEngine;
 
@@ -108,6 +109,10 @@ namespace FairyGUI
                 GameObject go = new GameObject("Stage");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 _engine = go.AddComponent<StageEngine>();
+                Camera camera = new GameObject("Stage Camera").AddComponent<Camera>();
+                UnityEngine.Object.DontDestroyOnLoad(camera.gameObject);
+                camera.orthographicSize = Screen.height / 200f;
+                camera.transform.position = new Vector3(0, 0, -10);
             }
         }
 

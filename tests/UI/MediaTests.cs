@@ -203,12 +203,10 @@ namespace Tests.UI
             Assert.True(carriers[0] == null);
         }
 
-        // The scene's part: FairyGUI's stage camera (orthographic over the 720x1280 screen) and the layer object.
+        // The scene's part: FairyGUI's stage, made as the launch makes it (with its camera), and the layer object.
         private static GameObject UILayer()
         {
-            var camera = new GameObject("Stage Camera").AddComponent<Camera>();
-            camera.orthographicSize = 6.4f;
-            camera.transform.position = new Vector3(0, 0, -10);
+            FairyGUI.GRoot.inst.SetContentScaleFactor(720, 1280);
             return new GameObject("UIEffectLayer").AddComponent<UIEffectLayer>().gameObject;
         }
 
