@@ -1,12 +1,14 @@
 // Stands in for xLua's ObjectTranslator: the conversions between C# and Lua values of one LuaEnv, as
-// far as the code asks for them. int, uint and LuaBase references are pushed as plain Lua values;
-// anything else goes through NLua (nil and strings as Lua values, C# objects as its userdata).
-// Lua to C#: int, uint, float, string, bool, arrays, classes filled field by field, interfaces through
-// their generated bridge, delegates (results map to the return value, then to out/ref parameters),
-// NLua's objects, and any value as object (a table as LuaTable). Other targets get their default.
+// far as the code asks for them. int, uint, byte[] (as a string) and LuaBase references are pushed as
+// plain Lua values; anything else goes through NLua (nil and strings as Lua values, C# objects as its
+// userdata; what NLua hands Lua itself passes through Strings).
+// Lua to C#: int, uint, float, string, byte[] from a string, bool, arrays, classes filled field by
+// field, interfaces through their generated bridge, delegates (results map to the return value, then
+// to out/ref parameters), NLua's objects, and any value as object (a table as LuaTable). Other targets
+// get their default.
 // Leaves out xLua's generated pushers other than PushUnityEngineVector3, other number types, enums,
-// nullables, byte[] from Lua strings, number/string coercion, List/Dictionary targets, callable tables
-// as delegates and LuaFunction.
+// nullables, number/string coercion, List/Dictionary targets, callable tables as delegates and
+// LuaFunction.
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -49,6 +51,9 @@ namespace XLua
                 case uint u:
                     s.PushInteger(u);
                     break;
+                case byte[] bytes:
+                    s.PushBuffer(bytes);
+                    break;
                 default:
                     _lua.Push(o);
                     break;
@@ -74,17 +79,41 @@ namespace XLua
                     }
                     return ToNumber(s, index, type) ?? Default(type);
                 case LuaType.String:
-                    return any || type == typeof(string) ? s.ToString(index, false) : Default(type);
+                    return any || type == typeof(string) ? s.ToString(index, false)
+                        : type == typeof(byte[]) ? s.ToBuffer(index, false) : Default(type);
                 case LuaType.Table:
                     return FromTable(s, index, type);
                 case LuaType.Function:
                     return typeof(Delegate).IsAssignableFrom(type) ? CreateDelegate(s, index, type) : Default(type);
                 default:
                     // Userdata: NLua's C# object.
-                    s.PushCopy(index);
-                    object o = _lua.Pop();
+                    object o = Get(s, index);
                     return type.IsInstanceOfType(o) ? o : Default(type);
             }
+        }
+
+        // xLua hands Lua a byte[] as a string: NLua's byte[] userdata among the arguments become
+        // strings. A C function, called from the env's state or one of its coroutines.
+        internal int Strings(IntPtr state)
+        {
+            KeraLua.Lua s = KeraLua.Lua.FromIntPtr(state);
+            for (int i = 1; i <= s.GetTop(); i++)
+            {
+                if (s.Type(i) == LuaType.UserData && Get(s, i) is byte[] bytes)
+                {
+                    s.PushBuffer(bytes);
+                    s.Replace(i);
+                }
+            }
+            return s.GetTop();
+        }
+
+        // The value at index of s (the env's state or a coroutine of it) as NLua reads it.
+        private object Get(KeraLua.Lua s, int index)
+        {
+            s.PushCopy(index);
+            s.XMove(_lua.State, 1);
+            return _lua.Pop();
         }
 
         private static object Default(Type type)

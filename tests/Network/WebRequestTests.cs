@@ -92,6 +92,8 @@ namespace Tests.Network
                 web:LuaProtoBufPost('" + Root + @"/proto', proto.body, function(uwr)
                     local reply = web:GetProtoToLua(uwr.downloadHandler.data)
                     proto.msgId, proto.payload = reply.msgId, reply.proByte
+                    -- Byte arrays are Lua strings both ways, also to the method first given a literal.
+                    proto.read = #proto.body .. ' ' .. string.byte(reply.proByte) .. ' ' .. #web:GetAllPostInfo(0, 0, 0, 0, reply.proByte)
                 end)");
             Wait(() => Lua<object>("proto.msgId") != null);
 
@@ -100,6 +102,7 @@ namespace Tests.Network
             Assert.Equal(body, _server.Requests.Last().Body);
             Assert.Equal(77, Lua<int>("proto.msgId"));
             Assert.Equal(new byte[] { 9, 8 }, Lua<byte[]>("proto.payload"));
+            Assert.Equal("20 9 20", Lua<string>("proto.read"));
 
             var header = new byte[] { 20, 0, 0, 0, 12, 0, 0, 0, 3, 4, 1, 0, 0, 0, 2, 0, 0, 0, 7, 7 };
             var ws = C_UnityWebRequest.Instance.GetWSProtoToLua(Frame(header));
