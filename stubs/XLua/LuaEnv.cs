@@ -1,8 +1,8 @@
 // Stands in for xLua's LuaEnv, over NLua and KeraLua (a real Lua 5.4): one lua_State per env, shared
 // by NLua's object translation (the CS global), the bridges' LuaDLL calls and this stand-in's
-// conversions, which also amend what NLua hands Lua (byte[] as strings). Leaves out DoString's chunk
-// name and env, typeof, print to Debug.Log, Tick/FullGc/Memory, hotfix injection, the [CSharpCallLua]
-// registration checks and xLua's refusal to dispose while delegates are alive.
+// conversions, which also amend NLua's (byte[] as strings, each call's arguments anew). Leaves out
+// DoString's chunk name and env, typeof, print to Debug.Log, Tick/FullGc/Memory, hotfix injection, the
+// [CSharpCallLua] registration checks and xLua's refusal to dispose while delegates are alive.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,10 +23,11 @@ namespace XLua
         // CS: namespaces are plain tables resolved lazily; a name that is a loaded type becomes
         // NLua's type proxy (static members with '.', calling it constructs; findType names the
         // assembly, which NLua must load first). The searcher runs the custom loaders for
-        // require. NLua's members and method results that are byte[] (its userdata) become strings.
+        // require. NLua's members and method results that are byte[] (its userdata) become strings;
+        // a method converts each call's arguments anew (fresh).
         // Returns the error handler and the protected helpers.
         private const string InitChunk = @"
-local findType, findModule, strings, bytes = ...
+local findType, findModule, strings, bytes, fresh = ...
 local loadAssembly, importType, loaded = luanet.load_assembly, luanet.import_type, {}
 local function space(prefix)
     return setmetatable({}, { __index = function(t, k)
@@ -57,7 +58,7 @@ end
 reg.luaNet_indexfunction = member(reg.luaNet_indexfunction)
 reg.luaNet_class.__index = member(reg.luaNet_class.__index)
 local call = reg.luaNet_function.__call
-reg.luaNet_function.__call = function(f, ...) return strings(call(f, ...)) end
+reg.luaNet_function.__call = function(f, ...) fresh(f) return strings(call(f, ...)) end
 local function onError(e)
     if type(e) == 'string' then return debug.traceback(e, 2) end
     return e
@@ -83,6 +84,7 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
         private readonly KeraLua.LuaFunction _findType;
         private readonly KeraLua.LuaFunction _findModule;
         private readonly KeraLua.LuaFunction _strings;
+        private readonly KeraLua.LuaFunction _fresh;
 
         public LuaEnv()
         {
@@ -94,6 +96,7 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             _findType = FindType;
             _findModule = FindModule;
             _strings = translator.Strings;
+            _fresh = translator.Fresh;
             if (State.LoadBuffer(Encoding.UTF8.GetBytes(InitChunk), "xlua_init") != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
@@ -102,7 +105,8 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             State.PushCFunction(_findModule);
             State.PushCFunction(_strings);
             State.PushString(typeof(byte[]).AssemblyQualifiedName);
-            if (State.PCall(4, 4, 0) != LuaStatus.OK)
+            State.PushCFunction(_fresh);
+            if (State.PCall(5, 4, 0) != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
             }

@@ -21,6 +21,8 @@ namespace XLua
     public class ObjectTranslator
     {
         private static readonly Dictionary<Type, MethodInfo> _bridgeCreators = new Dictionary<Type, MethodInfo>();
+        private static readonly FieldInfo _lastCall = typeof(NLua.Lua).Assembly.GetType("NLua.Method.LuaMethodWrapper")
+            .GetField("_lastCalledMethod", BindingFlags.NonPublic | BindingFlags.Instance);
         private readonly LuaEnv _env;
         private readonly NLua.Lua _lua;
 
@@ -106,6 +108,17 @@ namespace XLua
                 }
             }
             return s.GetTop();
+        }
+
+        // xLua converts each call's arguments anew (nil for a delegate is null); NLua reuses the
+        // conversions of a single-overload method's last call: the method (arg 1) forgets them.
+        internal int Fresh(IntPtr state)
+        {
+            if (Get(KeraLua.Lua.FromIntPtr(state), 1) is Delegate method && _lastCall.DeclaringType.IsInstanceOfType(method.Target))
+            {
+                _lastCall.SetValue(method.Target, Activator.CreateInstance(_lastCall.FieldType));
+            }
+            return 0;
         }
 
         // The value at index of s (the env's state or a coroutine of it) as NLua reads it.

@@ -41,6 +41,11 @@ namespace Tests.UI
 
             Assert.Equal((0, true, true, "ok"), (UINoticeTip.LastClickIndex, _tip.isDone, resumed, Lua<string>("Answered")));
             Assert.False(_tip.Wind.visible);
+
+            // Then nil for the callback: it arrives as null, so the tap only answers and closes.
+            DoLua("Answered = nil CS.UINoticeTip.Instance:ShowOneButtonTip('Update', 'Again', 'OK', nil)");
+            Tap(button);
+            Assert.Equal((0, false, null), (UINoticeTip.LastClickIndex, _tip.Wind.visible, Lua<string>("Answered")));
         }
 
         [Fact]
