@@ -1,8 +1,9 @@
 // Stands in for xLua's LuaEnv, over NLua and KeraLua (a real Lua 5.4): one lua_State per env, shared
 // by NLua's object translation (the CS global), the bridges' LuaDLL calls and this stand-in's
-// conversions, which also amend NLua's (byte[] as strings, each call's arguments anew). Leaves out
-// DoString's chunk name and env, typeof, print to Debug.Log, Tick/FullGc/Memory, hotfix injection, the
-// [CSharpCallLua] registration checks and xLua's refusal to dispose while delegates are alive.
+// conversions, which also amend NLua's (byte[] as strings, each call's arguments anew, events with '+'
+// and '-'). Leaves out DoString's chunk name and env, typeof, print to Debug.Log, Tick/FullGc/Memory,
+// hotfix injection, the [CSharpCallLua] registration checks and xLua's refusal to dispose while
+// delegates are alive.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,10 +25,11 @@ namespace XLua
         // NLua's type proxy (static members with '.', calling it constructs; findType names the
         // assembly, which NLua must load first). The searcher runs the custom loaders for
         // require. NLua's members and method results that are byte[] (its userdata) become strings;
-        // a method converts each call's arguments anew (fresh).
+        // a method converts each call's arguments anew (fresh); an event is a function of (owner,)
+        // '+' or '-' and a Lua function.
         // Returns the error handler and the protected helpers.
         private const string InitChunk = @"
-local findType, findModule, strings, bytes, fresh = ...
+local findType, findModule, strings, bytes, fresh, subscribe, events = ...
 local loadAssembly, importType, loaded = luanet.load_assembly, luanet.import_type, {}
 local function space(prefix)
     return setmetatable({}, { __index = function(t, k)
@@ -52,7 +54,9 @@ local reg = debug.getregistry()
 local function member(get)
     return function(o, k)
         local v = get(o, k)
-        return type(v) == 'userdata' and getmetatable(v) == reg[bytes] and strings(v) or v
+        local meta = type(v) == 'userdata' and getmetatable(v)
+        if meta and meta == reg[events] then return function(...) subscribe(o, k, select(-2, ...)) end end
+        return meta == reg[bytes] and strings(v) or v
     end
 end
 reg.luaNet_indexfunction = member(reg.luaNet_indexfunction)
@@ -85,6 +89,7 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
         private readonly KeraLua.LuaFunction _findModule;
         private readonly KeraLua.LuaFunction _strings;
         private readonly KeraLua.LuaFunction _fresh;
+        private readonly KeraLua.LuaFunction _subscribe;
 
         public LuaEnv()
         {
@@ -97,6 +102,7 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             _findModule = FindModule;
             _strings = translator.Strings;
             _fresh = translator.Fresh;
+            _subscribe = translator.Subscribe;
             if (State.LoadBuffer(Encoding.UTF8.GetBytes(InitChunk), "xlua_init") != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
@@ -106,7 +112,9 @@ return onError, function(t, k) return t[k] end, getInPath, function(t, k, v) t[k
             State.PushCFunction(_strings);
             State.PushString(typeof(byte[]).AssemblyQualifiedName);
             State.PushCFunction(_fresh);
-            if (State.PCall(5, 4, 0) != LuaStatus.OK)
+            State.PushCFunction(_subscribe);
+            State.PushString(typeof(NLua.Lua).Assembly.GetType("NLua.Method.RegisterEventHandler").AssemblyQualifiedName);
+            if (State.PCall(7, 4, 0) != LuaStatus.OK)
             {
                 throw new LuaException(State.ToString(-1, false));
             }

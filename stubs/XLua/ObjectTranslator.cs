@@ -23,6 +23,7 @@ namespace XLua
         private static readonly Dictionary<Type, MethodInfo> _bridgeCreators = new Dictionary<Type, MethodInfo>();
         private static readonly FieldInfo _lastCall = typeof(NLua.Lua).Assembly.GetType("NLua.Method.LuaMethodWrapper")
             .GetField("_lastCalledMethod", BindingFlags.NonPublic | BindingFlags.Instance);
+        private readonly Dictionary<(object, EventInfo, IntPtr), Delegate> _handlers = new Dictionary<(object, EventInfo, IntPtr), Delegate>();
         private readonly LuaEnv _env;
         private readonly NLua.Lua _lua;
 
@@ -117,6 +118,27 @@ namespace XLua
             if (Get(KeraLua.Lua.FromIntPtr(state), 1) is Delegate method && _lastCall.DeclaringType.IsInstanceOfType(method.Target))
             {
                 _lastCall.SetValue(method.Target, Activator.CreateInstance(_lastCall.FieldType));
+            }
+            return 0;
+        }
+
+        // xLua's events, obj:Name(op, fn) and Class.Name(op, fn), called as (owner, name, op, fn): '+'
+        // adds a delegate calling fn, '-' removes the one '+' added for that fn.
+        internal int Subscribe(IntPtr state)
+        {
+            KeraLua.Lua s = KeraLua.Lua.FromIntPtr(state);
+            object owner = Get(s, 1);
+            object target = owner is NLua.ProxyType ? null : owner;
+            EventInfo info = (owner is NLua.ProxyType proxy ? proxy.UnderlyingSystemType : owner.GetType()).GetEvent(s.ToString(2, false));
+            var key = (target, info, s.ToPointer(4));
+            if (s.ToString(3, false) == "+")
+            {
+                Delegate added = _handlers[key] = CreateDelegate(s, 4, info.EventHandlerType);
+                info.AddEventHandler(target, added);
+            }
+            else if (_handlers.Remove(key, out Delegate removed))
+            {
+                info.RemoveEventHandler(target, removed);
             }
             return 0;
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ImmortalSword.LuaApi;
 using ImmortalSword.Media;
@@ -149,10 +148,10 @@ namespace Tests.UI
                 var fx = (UITweenEffect)XLuaManager.Instance.GetLuaEnv().DoString(@"
                     local fx = CS.ImmortalSword.LuaApi.UITweenEffect(2)
                     fx:SetCurve(" + curve + @")
+                    Ends = {}
+                    fx:OnCompleteOne('+', function(at) table.insert(Ends, at) end)
                     fx:Emit(1004, 180, 320, 540, 960, 1)
                     return fx")[0];
-                var ends = new List<Vector3>();
-                fx.OnCompleteOne += ends.Add;
                 var carrier = layer.transform.GetChild(layer.transform.childCount - 1);
                 Assert.Equal("hit(Clone)", carrier.GetChild(0).name);
                 Near(from, carrier.position);
@@ -160,10 +159,10 @@ namespace Tests.UI
                 Host.Frames(24);
                 Near(Vector3.LerpUnclamped(from, to, ease(0.4f)), carrier.position);
                 Near(carrier.position, carrier.GetChild(0).position);
-                Assert.Empty(ends);
+                Assert.Empty(Lua<Vector3[]>("Ends"));
 
-                Assert.True(Host.RunUntil(() => ends.Count > 0, 60));
-                Near(to, ends.Single());
+                Assert.True(Host.RunUntil(() => Lua<Vector3[]>("Ends").Length > 0, 60));
+                Near(to, Lua<Vector3[]>("Ends").Single());
                 Near(to, carrier.position);
                 // The effect stays at the end point on the layer until its emission has lingered out.
                 var hit = layer.transform.Cast<Transform>().Single(t => t.name == "hit(Clone)");
