@@ -71,6 +71,10 @@ namespace Tests.Battle
             Assert.Equal(4, Swords.Count);
             Assert.True(Swords[3].Emitted);
             Assert.Equal(13, Swords[3].Damage);
+            // A reload takes the basic damage anew for the added sword too.
+            RunLua("require('Data.Player').swordDamage = 20 LuaBattle.RefreshSwordsDamage()");
+            Host.Frames(2);
+            Assert.Equal(new[] { 30, 32, 35, 20 }, Swords.Select(s => s.Damage));
             Assert.Equal(new[] { "OnSplitSword", "OnAddSword" },
                 AllCalls().Where(c => c.StartsWith("On") && c.EndsWith("Sword")));
             RunUntil(() => Calls("OnEmitStart").Length == 2);

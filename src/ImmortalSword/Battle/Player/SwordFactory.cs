@@ -98,13 +98,15 @@ namespace ImmortalSword.Battle.Player
                 cache.Damage = damage + basicSwordDamage;
             }
             // The basic model stands under id 0, the id of every slot past the battle swords (where an
-            // added sword goes); with nothing unlocked, slot 0 falls back to it.
+            // added sword goes); with nothing unlocked, slot 0 falls back to it. Its damage is updated
+            // on reload as the others' is.
             if (!_cacheMap.TryGetValue(0, out SwordCache basic))
             {
                 yield return Loader.LoadSword(basicModel, result);
                 basic = new SwordCache(new PrefabPool<Sword>(_trans, result.Value, PoolMaxSize), basicSwordDamage);
                 _cacheMap.Add(0, basic);
             }
+            basic.Damage = basicSwordDamage;
             if (_unlockCount == 0)
             {
                 _slots[0] = 0;
