@@ -140,18 +140,7 @@ namespace Tests.Battle
             StartToPlayerRound();
             BattleSystem.OnRuneCompleted();
             RunUntil(() => Calls("OnEmitStart").Length == 1, 120);
-            var line = BattleSystem.Controller.GetComponentsInChildren<LineRenderer>()[1];
-
-            var log = CaptureLog(() =>
-            {
-                InputFeed.Touch(new Vector2(160, 640), true);
-                Host.Frames(3);
-                InputFeed.Touch(new Vector2(160, 640), false);
-                Host.Frames(3);
-            });
-            Assert.DoesNotContain("Exception", log);
-            Assert.False(line.enabled);
-            Assert.Single(Calls("OnEmitStart"));
+            DragAimsNothing();
         }
 
         [Fact]

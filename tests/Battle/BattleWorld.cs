@@ -80,6 +80,25 @@ namespace Tests.Battle
             RunUntil(() => Calls("OnPlayerRoundStart").Length == 1);
         }
 
+        /// <summary>
+        /// A drag and release on the controller after the round's launch: nothing fails, no aim line shows, no second
+        /// launch.
+        /// </summary>
+        protected static void DragAimsNothing()
+        {
+            var line = BattleSystem.Controller.GetComponentsInChildren<LineRenderer>()[1];
+            var log = CaptureLog(() =>
+            {
+                InputFeed.Touch(new Vector2(160, 640), true);
+                Host.Frames(3);
+                InputFeed.Touch(new Vector2(160, 640), false);
+                Host.Frames(3);
+            });
+            Assert.DoesNotContain("Exception", log);
+            Assert.False(line.enabled);
+            Assert.Single(Calls("OnEmitStart"));
+        }
+
         protected static double[] Numbers(string chunk)
         {
             return RunLua(chunk).Select(v => Math.Round(Convert.ToDouble(v), 1)).ToArray();

@@ -83,6 +83,21 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ARuneLandingAfterTheHerosOwnLaunchLeavesTheAimDisarmed()
+        {
+            StartToPlayerRound();
+            Cast(4001);
+            // The hero launches by itself 60 frames into the round; the tap comes just before, its hit 200 ms later.
+            Host.Frames(55);
+            InputFeed.Tap(Cell(0));
+            RunUntil(() => !Monster(0, 0).Alive, 30);
+            Assert.Single(Calls("OnEmitStart"));
+            // The rune completes 0.3 s after its hit.
+            Host.Frames(20);
+            DragAimsNothing();
+        }
+
+        [Fact]
         public void DamageRunesHitByTheirTypeAndOneClearingTheBoardStartsTheMonsterRound()
         {
             StartToPlayerRound();

@@ -363,7 +363,11 @@ namespace ImmortalSword.Battle
         {
             if (MonsterLegion.MonsterCount > 0)
             {
-                Controller.ReadyAim();
+                // After the hero's own launch there is no shot left to aim this round.
+                if (Immortal.EmitEnable)
+                {
+                    Controller.ReadyAim();
+                }
             }
             else
             {

@@ -97,6 +97,8 @@ namespace ImmortalSword.Battle.Player
 
         public int Round => _round;
 
+        public bool EmitEnable => _emitEnable;
+
         private Vector3 EmitPoint { get; set; }
 
         public IReadOnlyList<Sword> AllSwords => _swordList;
