@@ -1,3 +1,4 @@
+using Example;
 using ImmortalSword.Asset;
 using ImmortalSword.Battle;
 using ImmortalSword.Battle.Player;
@@ -43,6 +44,29 @@ namespace Tests.Battle
             StartToPlayerRound();
             Assert.Empty(Calls("SkipSpawnMonsters"));
             Assert.Single(Calls("SpawnMonsters"));
+            Assert.False(BattleSystem.MonsterLegion.IsFreeze());
+        }
+
+        [Fact]
+        public void AReleasedGamesKillsDoNotCountTowardsTheNextGamesKillEvents()
+        {
+            // The freeze rune fires on every second kill; the first sword (20) kills a 20 HP monster of line 0.
+            void KillOne()
+            {
+                var monster = BattleSystem.MonsterLegion.GetMonster(0, 0);
+                Swords[0].transform.position = monster.Position;
+                BattleSystem.FightingRule.HitUnit(Swords[0], monster.Collider);
+            }
+
+            StartToPlayerRound();
+            RunLua("LuaBattle.AddRune(4006, 1, 0, 0, 0, 0)");
+            KillOne();
+            RunLua("LuaBattle.GameStop()");
+            BattleScene.StartGame();
+            RunUntil(() => Calls("OnPlayerRoundStart").Length == 2);
+            RunLua("LuaBattle.AddRune(4006, 1, 0, 0, 0, 0)");
+            KillOne();
+            Host.Frames(5);
             Assert.False(BattleSystem.MonsterLegion.IsFreeze());
         }
 

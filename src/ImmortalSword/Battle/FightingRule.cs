@@ -45,6 +45,7 @@ namespace ImmortalSword.Battle
             _comboEventInterval = 0;
             _comboEvent = null;
             
+            _monsterKill = 0;
             _killEventInterval = 0;
             _killEvent = null;
         }
@@ -189,8 +190,6 @@ namespace ImmortalSword.Battle
                 BattleSystem.OnMonsterDead(monster, _legion.MonsterCount, true);
                 
                 _monsterKill++;
-                // The kill counter is not reset when the game is released, so the count runs on
-                // across games.
                 if (_killEventInterval > 0 && _monsterKill % _killEventInterval == 0)
                 {
                     _killEvent?.Invoke(sword, monster);
