@@ -216,6 +216,18 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ARetreatAfterASprintStartsThePlayersRoundAgain()
+        {
+            StartToPlayerRound();
+            BattleSystem.LegionSprint();
+            Host.Frames(30);
+            Assert.Single(Calls("OnPlayerRoundStart"));
+            BattleSystem.MonsterLegion.Retreat(1);
+            Host.Frames(30);
+            Assert.Equal(2, Calls("OnPlayerRoundStart").Length);
+        }
+
+        [Fact]
         public void PauseHoldsTheBattleResumeGoesOnAndStopReleasesEverythingForASecondGame()
         {
             StartToPlayerRound();

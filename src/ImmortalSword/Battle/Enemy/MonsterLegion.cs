@@ -756,6 +756,7 @@ namespace ImmortalSword.Battle.Enemy
 
         public void Retreat(int lines)
         {
+            _moveType = MoveType.Advance;
             _board.Retreat(lines);
             _moveStart = movableNode.localPosition;
             _moveDest = _board.Position;
