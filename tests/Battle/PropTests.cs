@@ -146,6 +146,15 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void APropOfAKindNoPropClassTakesGoesWhenHit()
+        {
+            Start();
+            var prop = Prop(3021, -1, 1);
+            Hit(prop);
+            Assert.True(Recycled(prop));
+        }
+
+        [Fact]
         public void OfTheThreeFixedPropsTheFirstHitWinsAndAnyLeftGoAtTheNextRoundStart()
         {
             Start();

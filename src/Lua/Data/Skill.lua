@@ -42,6 +42,7 @@ return {
     [2214] = skill(2214, 14, 0),                              -- Devour
     [2227] = skill(2227, 27, 0),                              -- Add: one more sword
     [2228] = skill(2228, 28, 30, { round_time_1 = 2 }),       -- Reinforce: +30% for 2 rounds
+    [2230] = skill(2230, 30, 0),                              -- a kind no prop class takes
     [2231] = skill(2231, 31, 100),                            -- Lightning
     [2232] = skill(2232, 32, 15),                             -- Tornado: 15% of neighbours' max HP
     [2233] = skill(2233, 33, 5, { round_time_1 = 2 }),        -- Fire: burn 5% for 2 rounds

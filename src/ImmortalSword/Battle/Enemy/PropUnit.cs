@@ -161,7 +161,7 @@ namespace ImmortalSword.Battle.Enemy
             }
 
             // Hits on props always report Miss, whatever the effect returns.
-            _alive = _prop.Trigger(sword);
+            _alive = _prop != null && _prop.Trigger(sword);
             if (!_alive)
             {
                 InvokeDeadEvent();
