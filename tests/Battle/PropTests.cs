@@ -146,6 +146,18 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ATwoCellSwitchablePropThatSwitchedToAOneCellPropGoesBackToItsPoolAtTheNormalSize()
+        {
+            Start();
+            var prop = Prop(3020, -1, 1, 1);
+            Near(Vector3.one * 2, prop.transform.localScale);
+            RunUntil(() => prop.CommonId == 3002, 600);
+            prop.Kill();
+            Assert.True(Recycled(prop));
+            Near(Vector3.one, prop.transform.localScale);
+        }
+
+        [Fact]
         public void APropOfAKindNoPropClassTakesGoesWhenHit()
         {
             Start();

@@ -43,6 +43,8 @@ return {
     [3017] = { id = 3017, buff_show = 1, type = 3, size = 1, icon = 'prop_Charm', icon2 = 'prop_Charm', skill = 2249, type_word = 'prop' },
     [3018] = { id = 3018, buff_show = 1, type = 3, size = 1, icon = 'prop_DarkCloud', icon2 = 'prop_DarkCloud', skill = 2250, type_word = 'prop' },
     [3019] = { id = 3019, buff_show = 1, type = 3, size = 1, icon = 'prop_ReinforceAll', icon2 = 'prop_ReinforceAll', skill = 2252, type_word = 'prop' },
+    -- A two-cell LineHit.
+    [3020] = { id = 3020, buff_show = 1, type = 3, size = 2, icon = 'prop_LineHit', icon2 = 'prop_LineHit', skill = 2210, type_word = 'prop' },
     -- A prop whose kind (30) has no prop class.
     [3021] = { id = 3021, buff_show = 1, type = 3, size = 1, icon = 'prop_LineHit', icon2 = 'prop_LineHit', skill = 2230, type_word = 'prop' },
 }

@@ -103,9 +103,9 @@ namespace ImmortalSword.Battle.Enemy
                 BattleSystem.PropFactory.Recycle(ref _prop);
             }
 
-            // The scale is reset only when Initial enlarged it, that is, when size is greater than
-            // 1.
-            if (Info.size > 1)
+            // A switch may have replaced the info that Initial sized the unit by, so the scale
+            // itself tells whether it was enlarged.
+            if (Trans.localScale != Vector3.one)
             {
                 Trans.localScale = Vector3.one;
             }
