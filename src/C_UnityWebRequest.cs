@@ -329,7 +329,8 @@ public class C_UnityWebRequest : MonoBehaviour
     IEnumerator _GetAssetBundle(string url, Action<AssetBundle> actionResult)
     {
         UnityWebRequest www = new UnityWebRequest(url);
-        DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, uint.MaxValue);
+        // 0 skips the CRC check: no checksum of the bundle is known here.
+        DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, 0);
         www.downloadHandler = handler;
         yield return www.SendWebRequest();
 

@@ -1,10 +1,11 @@
 // Stands in for UnityEngine.Networking's download handlers: DownloadHandler (data, text), DownloadHandlerBuffer,
 // DownloadHandlerFile (writes the body to its path, creating the folder; no raw data access, as in Unity),
 // DownloadHandlerTexture (a Texture2D sized from the PNG or JPEG header; the pixels are not decoded, the bytes stay
-// in data), DownloadHandlerAssetBundle (the body read as a zipped bundle, named by the URL's last segment) and
+// in data), DownloadHandlerAssetBundle (the body read as a zipped bundle, named by the URL's last segment; a nonzero
+// crc must equal the CRC-32 of the body, else an error is logged and no bundle is loaded; 0 skips the check) and
 // DownloadHandlerAudioClip (an AudioClip from a WAV body's header: frequency, samples, length).
 // The body arrives on the request's background task; the Unity objects are made on first access, on the caller's
-// thread. Leaves out streaming (ReceiveData overrides), progress, crc/hash checks, compressed/streamed audio and
+// thread. Leaves out streaming (ReceiveData overrides), progress, hash checks, compressed/streamed audio and
 // every other audio format.
 using System;
 using System.IO;
@@ -115,12 +116,14 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         private readonly string _name;
+        private readonly uint _crc;
         private AssetBundle _bundle;
         private bool _loaded;
 
         public DownloadHandlerAssetBundle(string url, uint crc)
         {
             _name = url == null ? "" : Path.GetFileName(url.Split('?', '#')[0]);
+            _crc = crc;
         }
 
         public AssetBundle assetBundle
@@ -131,11 +134,33 @@ namespace UnityEngine.Networking
                 if (!_loaded && bytes != null)
                 {
                     _loaded = true;
+                    uint crc = Crc32(bytes);
+                    if (_crc != 0 && crc != _crc)
+                    {
+                        Debug.LogError("CRC Mismatch. Provided " + _crc.ToString("x") + ", calculated " + crc.ToString("x") + " from data. Will not load AssetBundle '" + _name + "'");
+                        return null;
+                    }
+
                     _bundle = AssetBundle.LoadFromMemory(bytes, _name);
                 }
 
                 return _bundle;
             }
+        }
+
+        private static uint Crc32(byte[] bytes)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in bytes)
+            {
+                crc ^= b;
+                for (int i = 0; i < 8; i++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+            }
+
+            return ~crc;
         }
     }
 
