@@ -359,10 +359,14 @@ public class C_UnityWebRequest : MonoBehaviour
         }
     }
 
+    // Requests that fail are sent again after RetryDelay seconds, up to MaxTries sends in all.
+    private const int MaxTries = 3;
+    private const float RetryDelay = 1f;
+
     /// <summary>
     /// Each attempt has a 3-second timeout.
     /// </summary>
-    IEnumerator _Post(string serverURL, byte[] data, Action<UnityWebRequest> actionResult, bool bOpenWaitWind)
+    IEnumerator _Post(string serverURL, byte[] data, Action<UnityWebRequest> actionResult, bool bOpenWaitWind, int tries = 1)
     {
         UnityWebRequest uwr = new UnityWebRequest(serverURL, UnityWebRequest.kHttpVerbPOST)
         {
@@ -372,10 +376,10 @@ public class C_UnityWebRequest : MonoBehaviour
         };
         yield return uwr.SendWebRequest();
 
-        // Any error except this exact 502 text opens the waiting window if asked and sends the
-        // same bytes again in a new coroutine. So the callback runs only on success or on that
-        // 502, and then only once.
-        if (!string.IsNullOrEmpty(uwr.error) && uwr.error != "HTTP/1.1 502 Bad Gateway")
+        // Any error except this exact 502 text opens the waiting window if asked and, after a
+        // pause, sends the same bytes again in a new coroutine. So the callback runs only on
+        // success, on that 502 or on the last try's error, and then only once.
+        if (!string.IsNullOrEmpty(uwr.error) && uwr.error != "HTTP/1.1 502 Bad Gateway" && tries < MaxTries)
         {
             Debug.Log("NetError1 --------- : " + uwr.error);
 
@@ -384,7 +388,8 @@ public class C_UnityWebRequest : MonoBehaviour
                 MonoSingleton<XLuaManager>.Instance.GetLuaEnv().DoString("UIManager:OpenWindow('WaitingWind', nil, WindowLayer.Top)");
             }
 
-            StartCoroutine(_Post(serverURL, data, actionResult, bOpenWaitWind));
+            yield return new WaitForSecondsRealtime(RetryDelay);
+            StartCoroutine(_Post(serverURL, data, actionResult, bOpenWaitWind, tries + 1));
         }
         else
         {
@@ -435,7 +440,8 @@ public class C_UnityWebRequest : MonoBehaviour
     }
 
     /// <summary>
-    /// The caller can yield on the returned result; it completes only once a request succeeds.
+    /// The caller can yield on the returned result; it completes with the reply, or with null once
+    /// MaxTries requests have failed.
     /// </summary>
     public YieldResult<string> RequestRealName(string args)
     {
@@ -444,7 +450,7 @@ public class C_UnityWebRequest : MonoBehaviour
         return result;
     }
 
-    static IEnumerator RequestRealNameRoutine(string args, YieldResult<string> result)
+    static IEnumerator RequestRealNameRoutine(string args, YieldResult<string> result, int tries = 1)
     {
         // args is appended as-is, so it must already be query text ready to follow the base URL.
         var real_name_url = LuaMacro.RealNameUrl + args;
@@ -453,14 +459,15 @@ public class C_UnityWebRequest : MonoBehaviour
         req.SetRequestHeader("Key", "YOUR_API_KEY");
         req.timeout = 3;
         yield return req.SendWebRequest();
-        // Any error repeats the whole request inside the same coroutine, so the result is set only
-        // by a request that succeeds.
-        if (req.error != null)
+        // Any error repeats the whole request inside the same coroutine after a pause, so the
+        // result is set by a request that succeeds, or to null by the last try's error.
+        if (req.error != null && tries < MaxTries)
         {
-            yield return RequestRealNameRoutine(args, result);
+            yield return new WaitForSecondsRealtime(RetryDelay);
+            yield return RequestRealNameRoutine(args, result, tries + 1);
             yield break;
         }
 
-        result.Complete(req.downloadHandler.text);
+        result.Complete(req.error == null ? req.downloadHandler.text : null);
     }
 }

@@ -65,6 +65,17 @@ namespace Tests.Network
         }
 
         [Fact]
+        public void APostThatKeepsFailingHandsLuaTheErrorAfterItsLastTry()
+        {
+            _server.Answer("/broken", 500, new byte[0]);
+            DoLua("CS.C_UnityWebRequest.Instance:LuaToPost('" + Root + "/broken', 'ab', function(err, text) broken = tostring(err) .. ' ' .. text end)");
+            Wait(() => Lua<string>("broken") != null);
+
+            Assert.Equal("true HTTP/1.1 500 Internal Server Error", Lua<string>("broken"));
+            Assert.Equal(3, _server.Requests.Count(r => r.Path == "/broken"));
+        }
+
+        [Fact]
         public void GetsHandTheirCallbacksTheReply()
         {
             _server.Answer("/notice", 200, Encoding.UTF8.GetBytes("maintenance at 5"));
@@ -194,6 +205,17 @@ namespace Tests.Network
             Assert.Equal("verified ?id=7", Lua<string>("realName.callback"));
             Assert.Equal("verified ?id=8", Lua<YieldResult<string>>("realName.result").Value);
             Assert.All(_server.Requests, r => Assert.True(r.Headers.ContainsKey("GameID") && r.Headers.ContainsKey("Key")));
+        }
+
+        [Fact]
+        public void ARealNameRequestThatKeepsFailingCallsBackWithNull()
+        {
+            _server.Answer("/realname", 500, new byte[0]);
+            DoLua("CS.C_UnityWebRequest.Instance:RequestRealName('?id=7', function(text) realNameDone, realNameText = true, text end)");
+            Wait(() => Lua<bool>("realNameDone"));
+
+            Assert.Null(Lua<string>("realNameText"));
+            Assert.Equal(3, _server.Requests.Count(r => r.Path == "/realname"));
         }
 
         [Fact]
