@@ -19,7 +19,7 @@ public class HotFixScript : MonoBehaviour
     //按照XLua支持的方式，返回指定的lua脚本
     private byte[] MyLoder(ref string filePath)//注意有ref  
     {
-        string path = "F:\\unity\\BasisProject\\BasisProject\\PlayerGamePackage\\" + filePath + ".lua.txt";
+        string path = Path.Combine(Application.persistentDataPath, "PlayerGamePackage", filePath + ".lua.txt");
 
         if (File.Exists(path))
         {

@@ -62,27 +62,19 @@ namespace Tests.XLua
             Assert.Equal("2.50K", result[0]);
         }
 
-        private const string HotFixFolder = "F:\\unity\\BasisProject\\BasisProject\\PlayerGamePackage\\";
-
         [Fact]
         public void HotFixScriptRunsMainOnStartAndMainDisposeOnDisable()
         {
-            File.WriteAllText(HotFixFolder + "main.lua.txt", "CS.UnityEngine.PlayerPrefs.SetString('hotfix', 'main')");
-            File.WriteAllText(HotFixFolder + "mainDispose.lua.txt", "CS.UnityEngine.PlayerPrefs.SetString('hotfix', 'disposed')");
-            try
-            {
-                var script = new GameObject("HotFix").AddComponent<HotFixScript>();
-                Host.Frame();
-                Assert.Equal("main", PlayerPrefs.GetString("hotfix"));
+            var folder = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "PlayerGamePackage")).FullName;
+            File.WriteAllText(Path.Combine(folder, "main.lua.txt"), "CS.UnityEngine.PlayerPrefs.SetString('hotfix', 'main')");
+            File.WriteAllText(Path.Combine(folder, "mainDispose.lua.txt"), "CS.UnityEngine.PlayerPrefs.SetString('hotfix', 'disposed')");
 
-                script.gameObject.SetActive(false);
-                Assert.Equal("disposed", PlayerPrefs.GetString("hotfix"));
-            }
-            finally
-            {
-                File.Delete(HotFixFolder + "main.lua.txt");
-                File.Delete(HotFixFolder + "mainDispose.lua.txt");
-            }
+            var script = new GameObject("HotFix").AddComponent<HotFixScript>();
+            Host.Frame();
+            Assert.Equal("main", PlayerPrefs.GetString("hotfix"));
+
+            script.gameObject.SetActive(false);
+            Assert.Equal("disposed", PlayerPrefs.GetString("hotfix"));
         }
 
         [Fact]
