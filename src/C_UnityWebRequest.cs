@@ -195,7 +195,8 @@ public class C_UnityWebRequest : MonoBehaviour
 
 
     /// <summary>
-    /// Sends raw bytes with no encryption and hands Lua the request object itself.
+    /// Sends raw bytes with no encryption and hands Lua the request object itself, disposed once
+    /// the callback returns.
     /// </summary>
     public void LuaProtoBufPost(string serverURL, byte[] data, ObjectDelegate callback)
     {
@@ -291,11 +292,11 @@ public class C_UnityWebRequest : MonoBehaviour
 
     /// <summary>
     /// The body is written straight to the given path, and the callback gets the request whether or
-    /// not it succeeded.
+    /// not it succeeded; the request is disposed once the callback returns.
     /// </summary>
     IEnumerator _DownloadFile(string url, string downloadFilePathAndName, Action<UnityWebRequest> actionResult)
     {
-        UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET);
+        using UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET);
         uwr.downloadHandler = new DownloadHandlerFile(downloadFilePathAndName);
         yield return uwr.SendWebRequest();
 
@@ -307,7 +308,7 @@ public class C_UnityWebRequest : MonoBehaviour
 
     IEnumerator _GetTexture(string url, Action<Texture2D> actionResult)
     {
-        UnityWebRequest uwr = new UnityWebRequest(url);
+        using UnityWebRequest uwr = new UnityWebRequest(url);
         // True keeps the texture readable from script.
         DownloadHandlerTexture downloadTexture = new DownloadHandlerTexture(true);
         uwr.downloadHandler = downloadTexture;
@@ -328,7 +329,7 @@ public class C_UnityWebRequest : MonoBehaviour
 
     IEnumerator _GetAssetBundle(string url, Action<AssetBundle> actionResult)
     {
-        UnityWebRequest www = new UnityWebRequest(url);
+        using UnityWebRequest www = new UnityWebRequest(url);
         // 0 skips the CRC check: no checksum of the bundle is known here.
         DownloadHandlerAssetBundle handler = new DownloadHandlerAssetBundle(www.url, 0);
         www.downloadHandler = handler;
@@ -368,7 +369,7 @@ public class C_UnityWebRequest : MonoBehaviour
     /// </summary>
     IEnumerator _Post(string serverURL, byte[] data, Action<UnityWebRequest> actionResult, bool bOpenWaitWind, int tries = 1)
     {
-        UnityWebRequest uwr = new UnityWebRequest(serverURL, UnityWebRequest.kHttpVerbPOST)
+        using UnityWebRequest uwr = new UnityWebRequest(serverURL, UnityWebRequest.kHttpVerbPOST)
         {
             uploadHandler = new UploadHandlerRaw(data),
             downloadHandler = new DownloadHandlerBuffer(),
@@ -454,7 +455,7 @@ public class C_UnityWebRequest : MonoBehaviour
     {
         // args is appended as-is, so it must already be query text ready to follow the base URL.
         var real_name_url = LuaMacro.RealNameUrl + args;
-        UnityWebRequest req = UnityWebRequest.Get(real_name_url);
+        using UnityWebRequest req = UnityWebRequest.Get(real_name_url);
         req.SetRequestHeader("GameID", "YOUR_GAME_ID");
         req.SetRequestHeader("Key", "YOUR_API_KEY");
         req.timeout = 3;
