@@ -242,8 +242,8 @@ namespace Native
         private void DownloadGameCallback(string msg)
         {
             int outValue = -1;
-            int.TryParse(msg, out outValue);
-            this.OnDownloadGameFinished(outValue == 0);
+            bool parsed = int.TryParse(msg, out outValue);
+            this.OnDownloadGameFinished(parsed && outValue == 0);
         }
 
         private void DownloadGameProgressValueChangeCallback(string msg)
@@ -263,8 +263,8 @@ namespace Native
         private void InstallApkCallback(string msg)
         {
             int outValue = -1;
-            int.TryParse(msg, out outValue);
-            this.OnInstallGameFinished(outValue == 0);
+            bool parsed = int.TryParse(msg, out outValue);
+            this.OnInstallGameFinished(parsed && outValue == 0);
         }
 
         private void OnActionProgressValueChange(int progress)
