@@ -97,9 +97,12 @@ public class GameLaunch : MonoBehaviour
 
         string appVersionFilePath = AssetBundles.AssetBundleUtility.GetPersistentDataPath("app_version.bytes");
         string lastAppVersion = GameUtility.SafeReadAllText(appVersionFilePath);
-        // Clears only when an earlier version was recorded and sorts below the current one by
-        // ordinal character comparison. A missing or empty file clears nothing.
-        if (!string.IsNullOrEmpty(lastAppVersion) && string.CompareOrdinal(lastAppVersion, appVersion) < 0)
+        // Clears only when an earlier version was recorded and is below the current one, compared
+        // part by part as numbers (by ordinal character comparison when either is not a dotted
+        // number). A missing or empty file clears nothing.
+        System.Version lastVersion, currentVersion;
+        if (!string.IsNullOrEmpty(lastAppVersion) && (System.Version.TryParse(lastAppVersion, out lastVersion) && System.Version.TryParse(appVersion, out currentVersion)
+            ? lastVersion < currentVersion : string.CompareOrdinal(lastAppVersion, appVersion) < 0))
         {
             GameUtility.SafeDeleteDir(AssetBundles.AssetBundleUtility.GetPersistentDataPath(null));
         }
