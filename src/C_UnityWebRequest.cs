@@ -403,7 +403,7 @@ public class C_UnityWebRequest : MonoBehaviour
     /// </summary>
     static IEnumerator _UploadByPut(string url, byte[] contentBytes, Action<bool> actionResult, string contentType = "application/octet-stream")
     {
-        UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPUT);
+        using UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPUT);
         {
             UploadHandler uploadHandlerRaw = new UploadHandlerRaw(contentBytes)
             {
