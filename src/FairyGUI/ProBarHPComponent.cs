@@ -31,12 +31,12 @@ namespace FairyGUI
         }
 
         /// <summary>
-        /// Pushes shader values only when the value has risen more than 0.001 above the last pushed
-        /// value. A lower value leaves the shader unchanged.
+        /// Pushes shader values only when the value has moved more than 0.001 from the last pushed
+        /// value, up or down.
         /// </summary>
         private void SetShaderParam()
         {
-            if (m_ImageBar.material.shader != null && value - m_fValueLast > 0.001)
+            if (m_ImageBar.material.shader != null && System.Math.Abs(value - m_fValueLast) > 0.001)
             {
                 float percent = (float)(value / 100);
                 m_fValueLast = value;

@@ -39,7 +39,7 @@ namespace Tests.UI
         }
 
         [Fact]
-        public void HpBarPushesRisingValuesToItsWaveMaterial()
+        public void HpBarPushesRisingAndFallingValuesToItsWaveMaterial()
         {
             UIPackage.AddPackage(ComponentExts.Battle);
             var hp = (ProBarHPComponent)UIPackage.CreateObject(ComponentExts.Battle, "ProBarHPComponent");
@@ -51,9 +51,9 @@ namespace Tests.UI
             hp.SetValue(80);
             Assert.Equal((0.8f, 80f), (material.GetFloat("_WaveHeight"), material.GetFloat("_FillValue")));
 
-            // A lower value leaves the wave where it was.
+            // A lower value, after damage, lowers the wave and the fill.
             hp.SetValue(30);
-            Assert.Equal(0.8f, material.GetFloat("_WaveHeight"), 4);
+            Assert.Equal((0.3f, 30f), (material.GetFloat("_WaveHeight"), material.GetFloat("_FillValue")));
 
             // A value written directly reaches the material on the stage's next update.
             hp.value = 90;
