@@ -43,6 +43,19 @@ namespace Tests.SelmeTix
         }
 
         [Fact]
+        public void ResetWhileWaitingStartsAWholeNewWait()
+        {
+            var wait = new YieldWaitSeconds(0.5f);
+            Host.Frames(20);
+            wait.Reset();
+            Host.Frames(20);
+            Assert.True(wait.keepWaiting);
+
+            Host.Frames(12);
+            Assert.False(wait.keepWaiting);
+        }
+
+        [Fact]
         public void FrameEventRunsManyCallsOfOneFrameOnce()
         {
             int runs = 0;

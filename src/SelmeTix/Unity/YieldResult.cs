@@ -55,6 +55,8 @@ namespace SelmeTix.Unity
 
 		public void Reset()
 		{
+			// A wait still pending is dropped, so its timer cannot end the new one.
+			SelmeTix.Time.Timer.CancelInterval(ref _timeout);
 			_timeout = SelmeTix.Time.Timer.SetTimeout(_seconds, _onTimeout, _unscaled);
 		}
 
