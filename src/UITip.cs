@@ -106,16 +106,20 @@ public class UITip : MonoSingleton<UITip>
 
     private void BindCallback(int index, Button button, Action callback)
     {
-        // The callback runs before LastClickIndex is set, so WaitForResponse resumes only after it
-        // returns. ResetView(false) removes this listener, so later clicks do nothing.
+        // The tip is hidden before the callback and LastClickIndex set after it, so WaitForResponse
+        // resumes only once it returns; a new tip the callback shows stays open and waits for its
+        // own answer. ResetView(false) removes this listener, so later clicks do nothing.
         button.onClick.AddListener(() =>
         {
+            ResetView(false); 
             if (callback != null)
             {
                 callback();
             }
-            LastClickIndex = index;
-            ResetView(false); 
+            if (!IsShowing)
+            {
+                LastClickIndex = index;
+            }
         });
     }
 

@@ -57,6 +57,24 @@ namespace Tests.UI
         }
 
         [Fact]
+        public void ACallbackThatShowsAFollowUpTipKeepsItOpenAndWaiting()
+        {
+            var tip = UITip.Instance;
+            tip.UIGameObject = _ui;
+            int okCalls = 0;
+            tip.ShowTwoButtonTip("Quit", "Sure?", "No", "Yes", null,
+                () => tip.ShowOneButtonTip("Quit", "Really?", "OK", () => okCalls++));
+
+            Button("two_btn").onClick.Invoke();
+            Assert.True(_ui.activeSelf && tip.IsShowing);
+            Assert.Equal(("Really?", -1), (Text("notice_cmp/notice_title_text"), UITip.LastClickIndex));
+
+            Button("two_btn").onClick.Invoke();
+            Assert.Equal((1, 0), (okCalls, UITip.LastClickIndex));
+            Assert.False(_ui.activeSelf || tip.IsShowing);
+        }
+
+        [Fact]
         public void OneButtonTipUsesTheCentredSecondButtonOnceAndForgetsOldListeners()
         {
             var tip = UITip.Instance;
