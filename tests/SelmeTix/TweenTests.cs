@@ -124,5 +124,26 @@ namespace Tests.SelmeTix
             Assert.Equal(1, completed);
             Assert.Equal(Vector3.zero, prefab.transform.localPosition);
         }
+
+        [Fact]
+        public void DestroyingALoopingTweenPrefabStopsItsTimer()
+        {
+            var prefab = Host.NewPrefab("Spinner");
+            var tweenPrefab = prefab.AddComponent<TweenPrefab>();
+            SetField(tweenPrefab, "duration", 0.25f);
+            SetField(tweenPrefab, "loop", true);
+            SetField(tweenPrefab, "playOnAwake", true);
+            SetField(tweenPrefab, "onComplete", new UnityEvent());
+            var inst = Object.Instantiate(prefab).GetComponent<TweenPrefab>();
+            var completed = 0;
+            ((UnityEvent)typeof(TweenPrefab).GetField("onComplete", System.Reflection.BindingFlags.NonPublic
+                | System.Reflection.BindingFlags.Instance).GetValue(inst)).AddListener(() => completed++);
+            Host.Frames(40);
+            Assert.Equal(2, completed);
+
+            Object.Destroy(inst.gameObject);
+            Host.Frames(40);
+            Assert.Equal(2, completed);
+        }
     }
 }

@@ -45,6 +45,12 @@ namespace SelmeTix.Tween.Component
 			}
 		}
 
+		private void OnDestroy()
+		{
+			// The player ticks on the shared timer object, which outlives this one.
+			_player.Interrupt();
+		}
+
 		private void CreatePlayer()
 		{
 			switch (curveType)
