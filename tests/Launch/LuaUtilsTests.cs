@@ -49,11 +49,7 @@ namespace Tests.Launch
         [Fact]
         public void SaveShareImageWritesAPngAndAsksTheDeviceToIndexIt()
         {
-            const string path = "/storage/emulated/0/DCIM/bigSword/Share.png";
-            if (File.Exists(path))
-            {
-                File.Delete(path);
-            }
+            var path = Application.persistentDataPath + "/Share.png";
             var comp = new GComponent();
             comp.SetSize(64, 32);
 
@@ -63,7 +59,6 @@ namespace Tests.Launch
             var png = File.ReadAllBytes(path);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
             Assert.Contains(AndroidJavaObject.Calls, c => c.Name == "scanFile" && (string)c.Args[0] == path);
-            File.Delete(path);
         }
     }
 }

@@ -85,7 +85,10 @@ namespace ImmortalSword.LuaApi
             var bytes = texture.EncodeToPNG();
 
             var dir = Application.persistentDataPath; // /Android/data/<package name>/files
+            // On an Android device the image goes to the gallery's folder; elsewhere it stays in the app's.
+#if UNITY_ANDROID && !UNITY_EDITOR
             dir = "/storage/emulated/0/DCIM/bigSword";
+#endif
 
             if (!Directory.Exists(dir))
             {
