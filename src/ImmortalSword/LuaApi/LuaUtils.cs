@@ -76,13 +76,16 @@ namespace ImmortalSword.LuaApi
             var nativeTexture = (RenderTexture)graph.paintingGraphics.texture.nativeTexture;
             graph.LeavePaintingMode(_requestorId);
 
-            _requestorId *= 2;
+            // Each save takes the next flag bit; past the top bit it starts again at 2048.
+            _requestorId = _requestorId == int.MinValue ? 2048 : _requestorId * 2;
             var active = RenderTexture.active;
             RenderTexture.active = nativeTexture;
 
             var texture = new Texture2D(nativeTexture.width, nativeTexture.height, TextureFormat.RGBA32, false);
             texture.ReadPixels(new Rect(0, 0, nativeTexture.width, nativeTexture.height), 0, 0);
+            RenderTexture.active = active;
             var bytes = texture.EncodeToPNG();
+            Object.Destroy(texture);
 
             var dir = Application.persistentDataPath; // /Android/data/<package name>/files
             // On an Android device the image goes to the gallery's folder; elsewhere it stays in the app's.
