@@ -68,10 +68,8 @@ namespace ImmortalSword.Media
             if (Game.GraphicsConfig.DeadEffectEnable)
             {
                 var vertical = Quaternion.identity;
-                // Adds to the raw z component of an identity quaternion rather than building an
-                // angle rotation; Unity normalises on use, so the spin is not a true 0..180 degree
-                // range.
-                vertical.z += Random.Range(0, 180f);  // Vertical
+                // A random spin of 0 to 180 degrees about z.
+                vertical *= Quaternion.Euler(0, 0, Random.Range(0, 180f));  // Vertical
             
                 Effect.PlayOnParent(1008u, EffectLayer, pos, vertical);
             }
