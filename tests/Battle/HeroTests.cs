@@ -62,6 +62,18 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void SwordsRebuiltInBattleTakeTheSwordsRuneAgain()
+        {
+            // Reinforce, the first sword's rune: half as much again on every sword, the new one too.
+            RunLua("require('Data.Player').swordSkill = 4008");
+            StartToPlayerRound();
+            RunLua(Unlock + "LuaBattle.AddSwords()");
+            RunUntil(() => Swords.Count == 4, 60);
+            Host.Frame();
+            Assert.Equal(new[] { 30, 33, 37, 45 }, Swords.Select(s => s.Damage));
+        }
+
+        [Fact]
         public void SeparatedCopiesFlyTheirOwnAimedLines()
         {
             StartToPlayerRound();

@@ -545,6 +545,7 @@ namespace ImmortalSword.Battle.Player
 
         private void DestroySwords()
         {
+            ReleaseRune();
             foreach (var sword in _swordList)
             {
                 RemoveSword(sword);
