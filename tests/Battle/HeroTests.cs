@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Example;
 using ImmortalSword.Battle;
+using ImmortalSword.Battle.Buff;
 using ImmortalSword.Battle.Player;
 using UnityEngine;
 using Xunit;
@@ -71,6 +72,20 @@ namespace Tests.Battle
             RunUntil(() => Swords.Count == 4, 60);
             Host.Frame();
             Assert.Equal(new[] { 30, 33, 37, 45 }, Swords.Select(s => s.Damage));
+        }
+
+        [Fact]
+        public void SeparatedLinesTakeTheReflectionsSetWhileTheyWereOff()
+        {
+            StartToPlayerRound();
+            BattleSystem.Immortal.AddBuff(BuffType.Separation, 3, 50);
+            BattleSystem.Immortal.RemoveBuff(BuffType.Separation);
+            // Super aim: three reflections, four segments a line.
+            RunLua("LuaBattle.AddRune(4007, 1, 0, 0, 0, 0) LuaBattle.CastRune(4007)");
+            BattleSystem.Immortal.AddBuff(BuffType.Separation, 3, 50);
+            InputFeed.Touch(new Vector2(160, 640), true);
+            Host.Frames(2);
+            Assert.Equal(12, BattleSystem.Controller.GetComponentsInChildren<LineRenderer>().Count(l => l.enabled));
         }
 
         [Fact]

@@ -259,7 +259,7 @@ namespace ImmortalSword.Battle.Player
             // Capped at maxLines - 1 because a drawer uses one segment per reflection plus a final
             // one; e.g. maxLines 5 allows at most 4 reflections.
             _reflectTimes = Math.Min(times, maxLines - 1);
-            for (int i = 0; i < _lineCount; i++)
+            for (int i = 0; i < _lindDrawers.Length; i++)
             {
                 _lindDrawers[i]?.SetReflectTimes(_reflectTimes);
             }
