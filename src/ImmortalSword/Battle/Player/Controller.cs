@@ -157,7 +157,7 @@ namespace ImmortalSword.Battle.Player
 
         Vector2 GetTouchPoint()
         {
-            var screenPos = Input.GetTouch(0).position;
+            var screenPos = Input.mousePosition;
             if (Physics.Raycast(_camera.ScreenPointToRay(screenPos), out var hit, RaycastDistance, CustomLayer.TouchMask))
             {
                 return hit.point;
