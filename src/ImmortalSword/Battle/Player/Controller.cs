@@ -178,6 +178,7 @@ namespace ImmortalSword.Battle.Player
                 {
                     _lindDrawers[i]?.SetLinesVisible(false);
                 }
+                _mirrorLineDrawer?.SetLinesVisible(false);
                 _immortal.StopAim();
             }
 

@@ -60,9 +60,8 @@ namespace ImmortalSword.Battle.Player
             }
             
             _hp += value;
-            // True only when HP was zero before, so it turns intact just on the first gain; adding
-            // 0 to a broken mirror also does this.
-            if (_hp <= value)
+            // True only when this gain brought HP above zero, so it turns intact just then.
+            if (_hp > 0 && _hp <= value)
             {
                 SetIntact();
             }

@@ -34,12 +34,12 @@ namespace ImmortalSword.Battle.Player.Rune
                 Effect.Stop(item.Value.Effect);
             }
             _webMap.Clear();
+            FightingRule.OnHitDamage -= OnHitDamage;
         }
 
         protected override void OncePassiveTask()
         {
             base.OncePassiveTask();
-            // Subscribed here and never unsubscribed in this class.
             FightingRule.OnHitDamage += OnHitDamage;
         }
 
