@@ -554,9 +554,8 @@ namespace ImmortalSword.Battle.Player
         {
             Vector3 origin = _trans.position;
             hit = Physics2D.CircleCast(origin, _config.radius, dir, 100f, CustomLayer.HitMask);
-            // A cast that hit nothing leaves point at zero, so the dot check also rejects hits
-            // behind the origin.
-            return Vector2.Dot(hit.point - (Vector2)origin, dir) > 0;
+            // A cast that hit nothing has no collider; the dot check rejects hits behind the origin.
+            return hit.collider != null && Vector2.Dot(hit.point - (Vector2)origin, dir) > 0;
         }
 
         public bool Immobiliting => _state == SwordState.Immobility;
