@@ -241,6 +241,19 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ARuneLetGoWithTheSwordsItWasOnNoLongerActsOnHits()
+        {
+            var struck = Surrounded();
+            // The wind wall, added in battle; the rebuilt swords carry no rune of their own.
+            Add(4020);
+            RunLua("LuaBattle.ChangeSwords()");
+            RunUntil(() => Swords.Count == 3, 60);
+            Hit(struck, 3);
+            Host.Frames(2);
+            Assert.Equal(new[] { 20, 20, 20, 1000 }, Hps((0, 0), (0, 2), (0, 4), (0, 3)));
+        }
+
+        [Fact]
         public void FrozenStopsTheLegionOnEverySecondKillAndGenerateBuffSpawnsPropsEachRound()
         {
             StartToPlayerRound();

@@ -22,6 +22,11 @@ namespace ImmortalSword.Battle.Player.Rune
             FightingRule.SetComboEvent(Info.TriggerTimes, OnAchieveCombo);
         }
 
+        protected override void OnRelease()
+        {
+            FightingRule.SetComboEvent(0, null);
+        }
+
         virtual protected void OnAchieveCombo(Sword sword, MonsterUnit monster)
         {
 

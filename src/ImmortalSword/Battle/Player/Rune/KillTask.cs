@@ -24,6 +24,11 @@ namespace ImmortalSword.Battle.Player.Rune
             BattleSystem.FightingRule.SetKillEvent(Info.TriggerTimes, _onAchieveKill);
         }
 
+        protected override void OnRelease()
+        {
+            FightingRule.SetKillEvent(0, null);
+        }
+
         protected virtual void OnAchieveKill(Sword sword, MonsterUnit monster)
         {
         }

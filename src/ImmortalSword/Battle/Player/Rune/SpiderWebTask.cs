@@ -27,6 +27,7 @@ namespace ImmortalSword.Battle.Player.Rune
 
         protected override void OnRelease()
         {
+            base.OnRelease();
             // Every web effect is stopped at once on release; on expiry the effect only stops
             // emitting.
             foreach (var item in _webMap)

@@ -73,6 +73,7 @@ namespace ImmortalSword.Battle.Player.Rune
 
 		protected override void OnRelease()
 		{
+			base.OnRelease();
 			// A slot with Rounds above zero still owns a pooled trigger and a playing effect.
 			for (int i = _wallSlots.Length, ln = 0; ln < i; ln++)
 			{
