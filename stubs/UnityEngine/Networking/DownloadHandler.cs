@@ -134,7 +134,7 @@ namespace UnityEngine.Networking
                 if (!_loaded && bytes != null)
                 {
                     _loaded = true;
-                    uint crc = Crc32(bytes);
+                    uint crc = System.IO.Hashing.Crc32.HashToUInt32(bytes);
                     if (_crc != 0 && crc != _crc)
                     {
                         Debug.LogError("CRC Mismatch. Provided " + _crc.ToString("x") + ", calculated " + crc.ToString("x") + " from data. Will not load AssetBundle '" + _name + "'");
@@ -146,21 +146,6 @@ namespace UnityEngine.Networking
 
                 return _bundle;
             }
-        }
-
-        private static uint Crc32(byte[] bytes)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in bytes)
-            {
-                crc ^= b;
-                for (int i = 0; i < 8; i++)
-                {
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-                }
-            }
-
-            return ~crc;
         }
     }
 
